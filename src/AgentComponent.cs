@@ -150,8 +150,8 @@ public class AgentComponent : Agent
 
         if (action == ACTIVATE_SKILL_ACTION)
         {
-            // A skill can only be triggered when the tile's manual skill state is 4.
-            if (OperatorManager.ManualActivateSkillStates.GetValue(row, col) - 1 != 3)
+            // A skill can only be triggered when the tile's manual skill state is Ready.
+            if (OperatorManager.ManualActivateSkillStates.GetValue(row, col) != (int)ManualActivateSkillState.Ready)
             {
                 return true;
             }

@@ -45,6 +45,16 @@ public enum ChartName
     EnemyHp,
     BlockType
 }
+public enum StartBlock
+{
+    None,
+    First,
+    Second,
+    Third,
+    Fourth,
+    Fifth,
+    Last
+}
 public enum EndBlock
 {
     None,
@@ -110,6 +120,20 @@ public enum EnemyCount
     One,
     Two,
     Three
+}
+/// <summary>
+/// None must stay 0: a drop takes the facing from 1 to 4.
+/// </summary>
+public enum Toward
+{
+    None,
+    Up,
+    Down,
+    Left,
+    Right
+}
+public enum EnemyTransition
+{
 }
 public enum Representation
 {

@@ -18,7 +18,7 @@ public class CostComponent : MonoBehaviour
         m_currentCost = startCost;
         // Turning the UI on and then off refreshes the drop UI for the starting cost.
         gameUIManager.TurnDroppedOperatorUiOn();
-        gameUIManager.TurnDroppedOperatorUiOff(isDropped: false);
+        gameUIManager.TurnDroppedOperatorUiOff(mustOff: false);
 
         if (!isGenerateLevel)
         {
@@ -57,7 +57,7 @@ public class CostComponent : MonoBehaviour
     {
         m_currentCost -= costInt;
         CostText.text = "COST:" + m_currentCost;
-        gameUIManager.TurnDroppedOperatorUiOff(isDropped: false);
+        gameUIManager.TurnDroppedOperatorUiOff(mustOff: false);
     }
 
     public void OnResetGame(int startCost, int maxCost, bool isGenerateLevel)

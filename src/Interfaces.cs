@@ -86,6 +86,12 @@ public interface IMeleeEnemy
 {
     void AttackOperator();
 }
+/// <summary>
+/// Marks an operator whose skill fires once and then charges again.
+/// </summary>
+public interface IOneShotSkill
+{
+}
 public interface IRangedEnemy
 {
     Dictionary<OperatorComponent, float> OperatorDistanceList { get; set; }

@@ -113,7 +113,7 @@ public class MapManager : SerializedMonoBehaviour
         // Counts are rebuilt from scratch for every BlockType from -1 up to Max-1, so later
         // increments and decrements never meet a missing key.
         BlockTypeToCountsMap.Clear();
-        for (int i = -1; i < (int)BlockType.Max; ++i)
+        for (int i = -1; i < (int)BlockType.Last; ++i)
         {
 			BlockTypeToCountsMap.Add((BlockType)i, 0);
 		}
@@ -318,7 +318,7 @@ public class MapManager : SerializedMonoBehaviour
                 int count = floodFill(i, j, color);
                 // Drone cells are counted whether or not they are passable, and are then added
                 // into TotalNumStart as extra starts.
-                if (Map.IntBlockTypes[i, j] == (int)BlockType.Drone)
+                if (Map.IntBlockTypes[i, j] == (int)BlockType.DroneStart)
                 {
                     ++NumDroneStart;
                 }

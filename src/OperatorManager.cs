@@ -105,10 +105,10 @@ public class OperatorManager : MonoBehaviour
         OperatorMagicDef.Increase(x,y,operatorComponent.Operator.OperatorInfo.VarOperatorInfo.MagicDEF);
         OperatorHp.Increase(x,y,operatorComponent.Operator.GetCurrentHp());
 		// Only operators that have an IManualActivateSkill component mark the cell as
-		// CanActivateSkill; all others leave the skill state untouched.
+		// CoolingDown until the skill is charged; all others leave the skill state untouched.
 		if(operatorComponent.GetComponent<IManualActivateSkill>()!=null)
 		{
-			ManualActivateSkillStates.SetValue(x,y,(int)ManualActivateSkillState.CanActivateSkill);
+			ManualActivateSkillStates.SetValue(x,y,(int)ManualActivateSkillState.CoolingDown);
 		}
 	}
 
@@ -119,9 +119,9 @@ public class OperatorManager : MonoBehaviour
         OperatorDef.Decrease(x,y,operatorComponent.Operator.OperatorInfo.VarOperatorInfo.DEF);
         OperatorMagicDef.Decrease(x,y,operatorComponent.Operator.OperatorInfo.VarOperatorInfo.MagicDEF);
         OperatorHp.Decrease(x,y,operatorComponent.Operator.GetCurrentHp());
-		// Set to NotUsable no matter what the operator had, so every cell an operator leaves reads
+		// Set to None no matter what the operator had, so every cell an operator leaves reads
 		// as unusable.
-		ManualActivateSkillStates.SetValue(x,y,(int)ManualActivateSkillState.NotUsable);
+		ManualActivateSkillStates.SetValue(x,y,(int)ManualActivateSkillState.None);
 	}
 
     /// <summary>
@@ -283,7 +283,7 @@ public class OperatorManager : MonoBehaviour
         Vector3 initPosition = m_MapManager.Map.BlockIndexToBlockMap[blockIndex].Position;
         // Ground-type operators sit at height 0.3 and the others at 0.5. Each is also moved 0.4
         // along z from the block's centre.
-        initPosition.y = operatorCard.OperatorType == OperatorType.Low ? 0.3f : 0.5f;
+        initPosition.y = (OperatorType)operatorCard.OperatorType == OperatorType.Low ? 0.3f : 0.5f;
         initPosition.z += 0.4f;
         OperatorComponent operatorComponent = Instantiate(obj, initPosition, new Quaternion()).GetComponent<OperatorComponent>();
         OperatorInfo operatorInfo = m_OperatorInfoDict[operatorCode];
@@ -293,12 +293,12 @@ public class OperatorManager : MonoBehaviour
         operatorInfo.VarOperatorInfo = VarOperatorInfoDict[operatorCode];
         operatorComponent.Init
         (
-            _operatorManager: this,
-            _operatorInTeamIndex: operatorInTeamIndex,
-            _operatorInfo: operatorInfo, // 不会改变的属性
-            _elite: elite,
-            _level: level,
-            _blockIndex: blockIndex
+            operatorManager: this,
+            operatorCardIndex: operatorInTeamIndex,
+            operatorInfo: operatorInfo, // 不会改变的属性
+            elite: elite,
+            level: level,
+            index: blockIndex
         ) ;
         return operatorComponent;
     }

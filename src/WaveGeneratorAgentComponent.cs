@@ -165,7 +165,7 @@ public class WaveGeneratorAgentComponent : Agent
         // The map is reloaded into the shared pathfinder before each search so the route matches
         // the current map.
         pathFinderUtil.LoadMapInfo(MapManager.Map, HeuristicFunctionType.Euclidian);
-        List<string> route = pathFinderUtil.FindPath(MapManager.Map.StartBlockIndexList[startBlock], MapManager.Map.EndBlockIndexList[endBlock]);
+        List<string> route = pathFinderUtil.FindPath(MapManager.Map.StartBlockIndexList[startBlock], MapManager.Map.EndBlockIndexList[endBlock], false, false);
 
         // An index equal to the count means append, and only the appended wave gets the last-wave
         // flag of 1.

@@ -442,10 +442,10 @@ public class WaveManager : MonoBehaviour
             int lastWaveInStage = i == waveNum - 1 ? 1 : 0;
 
             AStarPathFinderUtil aStarPathFinderUtil = Singleton<AStarPathFinderUtil>.GetInstance();
-            aStarPathFinderUtil.LoadMapInfo(m_MapManager.Map);
-            List<string> checkPointList = aStarPathFinderUtil.FindPath(m_MapManager.Map.StartBlockIndexList[startIndex], m_MapManager.Map.EndBlockIndexList[endIndex]);
+            aStarPathFinderUtil.LoadMapInfo(m_MapManager.Map, HeuristicFunctionType.Euclidian);
+            List<string> checkPointList = aStarPathFinderUtil.FindPath(m_MapManager.Map.StartBlockIndexList[startIndex], m_MapManager.Map.EndBlockIndexList[endIndex], false, false);
 
-            WaveInfo waveInfo = new WaveInfo(enemyCode, enemyNum, waveStartTime, intervalTime, lastWaveInStage, checkPointList);
+            WaveInfo waveInfo = new WaveInfo(enemyCode, enemyNum, intervalTime, waveStartTime, lastWaveInStage, checkPointList);
 
             WaveInfoList.Add(waveInfo);
             Debug.LogFormat("[Random Wave {0}], EnemeyCode: {1}, EnemyNum: {2}, WaveStartTime: {3}",

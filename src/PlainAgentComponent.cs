@@ -1,0 +1,5 @@
+using Unity.MLAgents;
+
+public class PlainAgentComponent : Agent
+{
+}

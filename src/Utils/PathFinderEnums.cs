@@ -1,0 +1,26 @@
+namespace Utils
+{
+    /// <summary>
+    /// The eight neighbours of a block as BlockUtil.GetDirection reads them; Error for any other
+    /// pair of blocks.
+    /// </summary>
+    public enum Direction
+    {
+        Up,
+        Down,
+        Left,
+        Right,
+        UpLeft,
+        UpRight,
+        DownLeft,
+        DonwRight,
+        Error
+    }
+
+    public enum HeuristicFunctionType
+    {
+        Manhattan,
+        Euclidian,
+        Diagonal
+    }
+}
