@@ -161,7 +161,7 @@ public class AgentComponent : Agent
 
         // Recovers the squad card index from the deploy action so the operator type and card
         // availability can be checked.
-        int operatorInTeamIndex = (action - RETREAT_ACTION - ACTIVATE_SKILL_ACTION) / MAX_TOWARD;
+        int operatorInTeamIndex = (action - 1 - RETREAT_ACTION - ACTIVATE_SKILL_ACTION) / MAX_TOWARD;
         OperatorType operatorType = (OperatorType) GameUIManager.OperatorCardComponentList[operatorInTeamIndex]
             .OperatorInTeam.OperatorType;
         // Deploying onto a tile that already holds an operator is always invalid.
@@ -227,7 +227,7 @@ public class AgentComponent : Agent
                 }
                 else
                 {
-                    int operatorInTeamIndex = (action - RETREAT_ACTION - ACTIVATE_SKILL_ACTION) / MAX_TOWARD;
+                    int operatorInTeamIndex = (action - 1 - RETREAT_ACTION - ACTIVATE_SKILL_ACTION) / MAX_TOWARD;
                     Debug.LogFormat("INVALID-DROP-{0}-{1}", blockIndex, operatorInTeamIndex);
                 }
             }
@@ -260,7 +260,7 @@ public class AgentComponent : Agent
             }
             else
             {
-                int operatorInTeamIndex = (action - RETREAT_ACTION - ACTIVATE_SKILL_ACTION) / MAX_TOWARD;
+                int operatorInTeamIndex = (action - 1 - RETREAT_ACTION - ACTIVATE_SKILL_ACTION) / MAX_TOWARD;
                 string blockIndex = MapManager.Map.GetBlockIndex(row, col);
                 // Direction is taken from the same offset modulo 4, plus 1, so it falls in 1..4
                 // and never takes the Toward value 0.

@@ -16,7 +16,7 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        Vector3[] m_Positions = new Vector3[0];
+        Vector3[] m_Positions = new Vector3[2];
 
         public int positionCount
         {
