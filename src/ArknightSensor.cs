@@ -446,8 +446,8 @@ public class ArknightSensor : ISensor
             texture2DEncoder.OneHotEncodeToTexture(m_OperatorManager.BlockCounts.GetValue, texture2D, 3 * chunk);
             bytes.AddRange(texture2D.EncodeToPNG());
         }
-        // The colour order here is Def, MagicDef, HP, while Write emits HP, Def, MagicDef.
-        texture2DEncoder.EncodeToHeatMapTexture(m_OperatorManager.OperatorDef.GetNormalizedValue, m_OperatorManager.OperatorMagicDef.GetNormalizedValue, m_OperatorManager.OperatorHp.GetNormalizedValue, texture2D);
+        // The colour order follows Write: HP, Def, MagicDef.
+        texture2DEncoder.EncodeToHeatMapTexture(m_OperatorManager.OperatorHp.GetNormalizedValue, m_OperatorManager.OperatorDef.GetNormalizedValue, m_OperatorManager.OperatorMagicDef.GetNormalizedValue, texture2D);
         bytes.AddRange(texture2D.EncodeToPNG());
 
         int numManualActivateCounts = (NUM_MANUAL_ACTIVATE_SKILL_STATES + 2) / 3;
@@ -511,7 +511,7 @@ public class ArknightSensor : ISensor
     }
     public CompressionSpec GetCompressionSpec()
     {
-        return new CompressionSpec(GetCompressionType());
+        return new CompressionSpec(GetCompressionType(), GetCompressedChannelMapping());
     }
     public string GetName()
     {

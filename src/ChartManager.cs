@@ -95,7 +95,7 @@ public class ChartManager : SerializedMonoBehaviour
                         var dataNameInt = m_ChartNameToOneHotObsInfoMap[chartName].GetValue(heatmapChartY, i);
                         // The chart's y runs bottom-up while map rows run top-down, so row r is
                         // plotted at y = height-1-r; with height 15, row 0 lands at y 14.
-                        heatmapChart.AddData(0,new List<float>() { i, heatmapChartY, dataNameInt }, m_OneHotChartNameToDataNums[chartName][dataNameInt]);
+                        heatmapChart.AddData(0,new List<float>() { i, j, dataNameInt }, m_OneHotChartNameToDataNums[chartName][dataNameInt]);
                     }
 
                     else if (m_FLoatChart.Contains(chartName))

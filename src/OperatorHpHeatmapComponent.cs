@@ -66,6 +66,8 @@ public class OperatorHpHeatmapComponent : MonoBehaviour
     void Start()
     {
 
+        m_Chart = GetComponent<HeatmapChart>();
+        initHeatmap();
     }
 
     // Update is called once per frame
