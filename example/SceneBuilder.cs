@@ -109,10 +109,14 @@ public class SceneBuilder
         var plainAgentObject = new GameObject("PlainAgent");
         PlainAgentComponent = plainAgentObject.AddComponent<PlainAgentComponent>();
         PlainAgentComponent.enabled = false;
+        PlainAgentComponent.GameUIManager = gameUIManager;
+        PlainAgentComponent.OperatorManager = operatorManager;
+        PlainAgentComponent.MapManager = mapManager;
+        PlainAgentComponent.TimeBetweenDecisionsAtInference = 1f;
         PlainAgentSensorComponent = plainAgentObject.AddComponent<PlainAgentSensorComponent>();
         PlainAgentSensorComponent.enabled = false;
         PlainAgentSensorComponent.ObservationType = ArknightObservationType.Vector;
-        behavior(plainAgentObject, "PlainSolver", ActionSpec.MakeDiscrete(1));
+        behavior(plainAgentObject, "PlainSolver", ActionSpec.MakeDiscrete(2 + MAX_OPERATORS_IN_TEAM * 4, MAX_MAP_SIZE * MAX_MAP_SIZE, MAX_MAP_SIZE * MAX_MAP_SIZE, MAX_OPERATORS_IN_TEAM));
 
         var generatorObject = new GameObject("Generator");
         GeneratorAgentComponent = generatorObject.AddComponent<GeneratorAgentComponent>();
@@ -158,6 +162,7 @@ public class SceneBuilder
         AgentComponent.GameManager = gameManager;
         ArknightSensorComponent.GameManager = gameManager;
         AgentTestComponent.GameManager = gameManager;
+        PlainAgentComponent.GameManager = gameManager;
         PlainAgentSensorComponent.GameManager = gameManager;
 
         // The charts start after GameManager.Start, which builds the observation grids they read.

@@ -156,7 +156,7 @@ public class GameManager : MonoBehaviour
         // Masking can only be switched on here, never off, so an inspector value of true stays
         // whatever enable_mask holds.
         if (enableMask == 1)
-            AgentComponent.EnableMask = true;
+            AgentComponent.EnableMask = PlainAgentComponent.EnableMask = true;
     }
 
     /// <summary>

@@ -314,8 +314,8 @@ public class OperatorManager : MonoBehaviour
         // before the first has left.
         m_OperatorComponentDict.Add(OPERATOR.Index, operatorComponent);
         DroppedOperatorList.Add(operatorComponent);
-        // Stores the operator's list position at drop time. Removing from DroppedOperatorList
-        // later shifts the items after it, while this stored value stays the same.
+        // Stores the operator's list position; OperaotrOut moves it down when an earlier operator
+        // leaves the list.
         operatorComponent.DroppedOperatorListIndex = DroppedOperatorList.Count - 1;
         DroppedOperatorCardIndexList.Add(OPERATOR.OperatorCardIndex);
         if (OPERATOR.OperatorInfo.StaticOperatorInfo.OperatorType == OperatorType.Low)
@@ -468,6 +468,19 @@ public class OperatorManager : MonoBehaviour
         if (CanActivateSkillOperatorIndexList.Contains(operatorComponent.DroppedOperatorListIndex))
         {
             CanActivateSkillOperatorIndexList.Remove(operatorComponent.DroppedOperatorListIndex);
+        }
+        // The operators after this one moved down a place, so their stored positions and their
+        // skill-ready entries move with them.
+        for (int i = 0; i < CanActivateSkillOperatorIndexList.Count; i++)
+        {
+            if (CanActivateSkillOperatorIndexList[i] > operatorComponent.DroppedOperatorListIndex)
+            {
+                CanActivateSkillOperatorIndexList[i]--;
+            }
+        }
+        for (int i = operatorComponent.DroppedOperatorListIndex; i < DroppedOperatorList.Count; i++)
+        {
+            DroppedOperatorList[i].DroppedOperatorListIndex = i;
         }
 
         // Observations are updated before Destroy, because they read the component's Operator
