@@ -65,6 +65,7 @@ public class VisualSolverTests
     {
         var scene = TestScene.Start(s_Solver, s => s.AgentComponent.TimeBetweenDecisionsAtInference = 0);
         EngineLoop.Step();
+        EngineLoop.Step();
         var agent = scene.AgentComponent;
         Assert.Equal(1, agent.StepCount);
 
@@ -94,6 +95,7 @@ public class VisualSolverTests
     {
         var scene = TestScene.Start(s_SolverWithMask, s => s.AgentComponent.TimeBetweenDecisionsAtInference = 0);
         EngineLoop.Step();
+        EngineLoop.Step();
         var mask = scene.AgentComponent.LastActionMask;
         Assert.Equal(Enumerable.Range(0, 5), mask.EnabledActions(0));
         Assert.Equal(Enumerable.Range(0, 8), mask.EnabledActions(1));
@@ -101,6 +103,7 @@ public class VisualSolverTests
         Assert.Equal(Enumerable.Range(0, 50).Where(a => a < 38 || a > 41), mask.EnabledActions(2));
 
         scene = TestScene.Start(s_Solver, s => s.AgentComponent.TimeBetweenDecisionsAtInference = 0);
+        EngineLoop.Step();
         EngineLoop.Step();
         Assert.False(scene.AgentComponent.EnableMask);
         Assert.Equal(Enumerable.Range(0, 50), scene.AgentComponent.LastActionMask.EnabledActions(2));

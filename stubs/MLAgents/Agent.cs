@@ -137,7 +137,7 @@ namespace Unity.MLAgents
             if (!m_Queue.Contains(a)) m_Queue.Add(a);
         }
 
-        // One Academy step (EngineLoop.Step calls it after FixedUpdate): first OnEpisodeBegin for
+        // One Academy step (EngineLoop.Step calls it before the FixedUpdates): first OnEpisodeBegin for
         // newly enabled agents, then every queued decision.
         public void EnvironmentStep()
         {

@@ -95,9 +95,11 @@ namespace UnityEngine
                         Call(mb, "Start");
                     }
                 }
+                // The Academy steps first among the fixed updates, as ML-Agents' stepper does: it
+                // serves the decisions requested in the previous step's FixedUpdate.
+                Guard(() => Unity.MLAgents.Academy.Instance.EnvironmentStep(), "Academy.EnvironmentStep");
                 foreach (var mb in s_Behaviours.ToArray())
                     if (Runnable(mb)) Call(mb, "FixedUpdate");
-                Guard(() => Unity.MLAgents.Academy.Instance.EnvironmentStep(), "Academy.EnvironmentStep");
                 foreach (var mb in s_Behaviours.ToArray())
                     if (Runnable(mb)) Call(mb, "Update");
                 RunInvokes();
