@@ -117,17 +117,26 @@ public class SceneBuilder
         var generatorObject = new GameObject("Generator");
         GeneratorAgentComponent = generatorObject.AddComponent<GeneratorAgentComponent>();
         GeneratorAgentComponent.enabled = false;
-        generatorObject.AddComponent<GeneratorSensorComponent>().enabled = false;
+        var generatorSensorComponent = generatorObject.AddComponent<GeneratorSensorComponent>();
+        generatorSensorComponent.enabled = false;
         GeneratorSetting = generatorObject.AddComponent<GeneratorSetting>();
         GeneratorSetting.enabled = false;
-        behavior(generatorObject, "Generator", ActionSpec.MakeDiscrete(1));
+        // One passable region, so that every start reaches every end; level test is in range.
+        GeneratorSetting.Representation = Representation.Wide;
+        GeneratorSetting.PassableRegionsRange = (1, 1);
+        GeneratorSetting.StartRange = (2, 4);
+        GeneratorSetting.EndRange = (2, 4);
+        GeneratorSetting.BlockTypeToCountsRangeMap[BlockType.Low] = (4, 40);
+        GeneratorSetting.BlockTypeToCountsRangeMap[BlockType.High] = (4, 40);
 
         var waveGeneratorObject = new GameObject("WaveGenerator");
         WaveGeneratorAgentComponent = waveGeneratorObject.AddComponent<WaveGeneratorAgentComponent>();
         WaveGeneratorAgentComponent.WaveManager = waveManager;
         WaveGeneratorAgentComponent.MapManager = mapManager;
         WaveGeneratorAgentComponent.TimeBetweenDecisionsAtInference = 1f;
-        behavior(waveGeneratorObject, "WaveGenerator", new ActionSpec(1, new[] { 26, 101, 11, 2, 2 }));
+        // Its start and end branches index the map's start and end lists unmasked, so they take the
+        // fewest starts and ends that a generated map has.
+        behavior(waveGeneratorObject, "WaveGenerator", new ActionSpec(1, new[] { 26, 101, 11, GeneratorSetting.StartRange.Item1, GeneratorSetting.EndRange.Item1 }));
 
         PerspectiveSwitch = new GameObject("PerspectiveSwitch").AddComponent<PerspectiveSwitch>();
         PerspectiveSwitch.mainCamera = camera;
@@ -143,6 +152,9 @@ public class SceneBuilder
         gameManager.AgentComponent = AgentComponent;
         gameManager.PlainAgentComponent = PlainAgentComponent;
         gameManager.GeneratorAgentComponent = GeneratorAgentComponent;
+        GeneratorAgentComponent.GameManager = gameManager;
+        GeneratorAgentComponent.WaveGeneratorAgentComponent = WaveGeneratorAgentComponent;
+        generatorSensorComponent.GameManager = gameManager;
         gameManager.CanvasGroup = canvasGroup;
         gameManager.MainCamera = camera;
         gameManager.UseExternalHyperParamaters = true;
@@ -176,6 +188,13 @@ public class SceneBuilder
         OperatorHpHeatmapComponent.MaxValue = 1;
 
         configure?.Invoke(this);
+        // The generator's branches follow the representation, which configure may change.
+        behavior(generatorObject, "Generator", GeneratorSetting.Representation switch
+        {
+            Representation.Wide => ActionSpec.MakeDiscrete(MAX_MAP_SIZE, MAX_MAP_SIZE, GeneratorAgentComponent.NUM_DST_BLOCK_TYPES),
+            Representation.Narrow => ActionSpec.MakeDiscrete(GeneratorAgentComponent.NUM_DST_BLOCK_TYPES),
+            _ => ActionSpec.MakeDiscrete(GeneratorAgentComponent.NUM_TURTLE_MOVES + GeneratorAgentComponent.NUM_DST_BLOCK_TYPES),
+        });
     }
 
     static void behavior(GameObject agent, string name, ActionSpec actionSpec)

@@ -28,12 +28,12 @@ public class MapManager : SerializedMonoBehaviour
     /// <summary>
     /// 二维表示的连通性地图
     /// </summary>
-    private int[,] m_PassableBlocksMap;
+    private int[,] m_PassableBlocksMap = new int[Global.MAP_MAX_HEIGHT, Global.MAP_MAX_WIDTH];
 
     /// <summary>
     /// 能通行的方块的类型
     /// </summary>
-    private HashSet<BlockType> m_PassableBlockTypeSet;
+    private HashSet<BlockType> m_PassableBlockTypeSet = new() { BlockType.Low, BlockType.Start, BlockType.End, BlockType.LowForbidden };
 
     /// <summary>
     /// 不需要处理的连通性地图内容
@@ -142,6 +142,7 @@ public class MapManager : SerializedMonoBehaviour
         BlockIndexToBlockGameObjectMap.Remove(index);
 
         Block block = Map.BlockIndexToBlockMap[index];
+        Map.ChangeBlockType(row, col, index, dstType);
         block.Type = dstType;
         // Position and index are recomputed after the type change, and the same index is used
         // again to instantiate the replacement object.

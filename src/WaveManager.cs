@@ -423,7 +423,7 @@ public class WaveManager : MonoBehaviour
     /// <summary>
     /// Random.Range with int bounds excludes the maximum, hence the + 1. Only the final wave is
     /// marked last, so all random waves form a single stage. Start times are drawn independently
-    /// and not sorted, and the count grids are not rebuilt here.
+    /// and not sorted; the count grids are rebuilt for the new waves.
     /// </summary>
     public void GenerateRandomWaveInfo()
     {
@@ -451,6 +451,10 @@ public class WaveManager : MonoBehaviour
             Debug.LogFormat("[Random Wave {0}], EnemeyCode: {1}, EnemyNum: {2}, WaveStartTime: {3}",
             i, waveInfo.EnemyCode, waveInfo.EnemyNum, waveInfo.WaveStartTime);
         }
+        m_NextWaveEnemyCountList.Clear();
+        m_NextWaveEnemyCountListIndexDict.Clear();
+        initOberservationInfoList();
+        NextWaveEnemyCounts = m_NextWaveEnemyCountList[0];
     }
 
     public void ChangeWave(int index, WaveInfo waveInfo)
