@@ -30,12 +30,13 @@ public class PlainAgentComponent : Agent
 
     /// <summary>
     /// The first episode runs on the game as it was set up. Every later episode resets the game
-    /// here before observations are collected.
+    /// here before observations are collected, and so does every game over of the generator modes,
+    /// where the agent stays disabled and has no first episode of its own.
     /// </summary>
     public override void OnEpisodeBegin()
     {
         Debug.LogFormat("MyLog-Episode-{0}-{1}", GameManager.EpisodeCount, Global.LOG_EPISODE_START);
-        if (m_FirstStart)
+        if (m_FirstStart && enabled)
         {
             m_FirstStart = false;
         }

@@ -151,10 +151,10 @@ public class WaveGeneratorAgentComponent : Agent
         float WaveStartTimeVal = MAX_WAVE_START_TIME * Mathf.Clamp(actionBuffers.ContinuousActions[0], 0, 1);
         float intervalTimeVal = MAX_INTERVAL_TIME * Mathf.Clamp(actionBuffers.ContinuousActions[0], 0, 1);
 
-        // 空のWaveInfo = ゲーム上のWave要素削除 (the add slot, index Count, has no wave to remove)
+        // 空のWaveInfo = ゲーム上のWave要素削除
         if (enemyCode == 0)
         {
-            if (waveIndex < WaveManager.WaveInfoList.Count) WaveManager.RemoveWave(waveIndex);
+            WaveManager.RemoveWave(waveIndex);
             return;
         }
 

@@ -27,6 +27,11 @@ public class GeneratorTests
         Assert.Equal(steps, scene.GeneratorAgentComponent.StepCount);
         Assert.True(Timer.Instance.TimeSpend > 2);
         Assert.NotEmpty(scene.GameManager.EnemyManager.EnemyInGameList);
+
+        // The solver stays disabled, yet its game over resets the level for the next round.
+        EngineLoop.Run(60, () => scene.GameManager.EpisodeCount > 0);
+        Assert.Equal(3, scene.GameManager.MapManager.Map.CurrentMapHP);
+        Assert.Equal("03", ui.MapHPText.text);
     }
 
     [Fact]
@@ -125,6 +130,7 @@ public class GeneratorTests
         EngineLoop.Run(1.5f, () => scene.WaveGeneratorAgentComponent.StepCount > 0);
         Assert.Equal(randomWaves.GetRange(1, randomWaves.Count - 1), scene.GameManager.WaveManager.WaveInfoList);
         // Every random wave spawns, also those past the five of the level's own list.
+        scene.WaveGeneratorAgentComponent.enabled = false;
         EngineLoop.Run(125);
         Assert.True(randomWaves.Count > 5);
         Assert.Empty(EngineLoop.Exceptions);
