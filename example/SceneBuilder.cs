@@ -225,6 +225,7 @@ public class SceneBuilder
             {
                 var go = new GameObject(type.ToString());
                 var plane = child(go, "Plane").AddComponent<MeshRenderer>();
+                plane.material = new Material(Shader.Find("Standard"));
                 if (type == BlockType.ShockDevice)
                 {
                     var device = go.AddComponent<ShockDeviceComponent>();

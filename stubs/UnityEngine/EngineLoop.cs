@@ -83,20 +83,11 @@ namespace UnityEngine
             try
             {
                 Time.BeginStep();
-                // Start, repeated so that behaviours enabled by another Start also start this step.
-                for (bool any = true; any;)
-                {
-                    any = false;
-                    foreach (var mb in s_Behaviours.ToArray())
-                    {
-                        if (mb.m_Started || mb.m_Pending || !mb.m_Awoken || !mb.isActiveAndEnabled) continue;
-                        mb.m_Started = true;
-                        any = true;
-                        Call(mb, "Start");
-                    }
-                }
+                StartPending();
                 foreach (var mb in s_Behaviours.ToArray())
                     if (Runnable(mb)) Call(mb, "FixedUpdate");
+                // As in Unity, behaviours created during FixedUpdate start before this frame's Update.
+                StartPending();
                 Guard(() => Unity.MLAgents.Academy.Instance.EnvironmentStep(), "Academy.EnvironmentStep");
                 foreach (var mb in s_Behaviours.ToArray())
                     if (Runnable(mb)) Call(mb, "Update");
@@ -110,6 +101,22 @@ namespace UnityEngine
                 StepCount++;
             }
             finally { s_InStep = false; }
+        }
+
+        // Start, repeated so that behaviours enabled by another Start also start this step.
+        static void StartPending()
+        {
+            for (bool any = true; any;)
+            {
+                any = false;
+                foreach (var mb in s_Behaviours.ToArray())
+                {
+                    if (mb.m_Started || mb.m_Pending || !mb.m_Awoken || !mb.isActiveAndEnabled) continue;
+                    mb.m_Started = true;
+                    any = true;
+                    Call(mb, "Start");
+                }
+            }
         }
 
         // Steps until the game clock has advanced by `seconds` (or stop() is true); returns the step count.
