@@ -94,7 +94,7 @@ public class WaveManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs on every spawn and only moves the reference. A wave index added after setWaveInfoList
+    /// Runs on every spawn and only moves the reference. A wave index added after the last StartWave
     /// has no entry in the map and throws KeyNotFoundException.
     /// </summary>
     private void updateObservationInfo(int waveInfoIndex)
@@ -382,6 +382,12 @@ public class WaveManager : MonoBehaviour
     /// </summary>
     public void StartWave(int index)
     {
+        // The wave generator changes WaveInfoList after setWaveInfoList, so the grids and the index
+        // map are built again for the list as it stands, showing the group of wave index.
+        m_NextWaveEnemyCountList.Clear();
+        m_NextWaveEnemyCountListIndexDict.Clear();
+        initOberservationInfoList();
+        NextWaveEnemyCounts = m_NextWaveEnemyCountList[m_NextWaveEnemyCountListIndexDict[index] - 1];
         int i = index; // i 和 waveInfoIndex
         bool flagEnd = false;
         while (!flagEnd)
@@ -423,7 +429,7 @@ public class WaveManager : MonoBehaviour
     /// <summary>
     /// Random.Range with int bounds excludes the maximum, hence the + 1. Only the final wave is
     /// marked last, so all random waves form a single stage. Start times are drawn independently
-    /// and not sorted; the count grids are rebuilt for the new waves.
+    /// and not sorted, and the count grids are not rebuilt here.
     /// </summary>
     public void GenerateRandomWaveInfo()
     {
@@ -451,10 +457,6 @@ public class WaveManager : MonoBehaviour
             Debug.LogFormat("[Random Wave {0}], EnemeyCode: {1}, EnemyNum: {2}, WaveStartTime: {3}",
             i, waveInfo.EnemyCode, waveInfo.EnemyNum, waveInfo.WaveStartTime);
         }
-        m_NextWaveEnemyCountList.Clear();
-        m_NextWaveEnemyCountListIndexDict.Clear();
-        initOberservationInfoList();
-        NextWaveEnemyCounts = m_NextWaveEnemyCountList[0];
     }
 
     public void ChangeWave(int index, WaveInfo waveInfo)
