@@ -93,7 +93,6 @@ public class SceneBuilder
         var agentObject = new GameObject("Agent");
         AgentComponent = agentObject.AddComponent<AgentComponent>();
         AgentComponent.enabled = false;
-        AgentComponent.GameManager = null;
         AgentComponent.GameUIManager = gameUIManager;
         AgentComponent.OperatorManager = operatorManager;
         AgentComponent.MapManager = mapManager;
