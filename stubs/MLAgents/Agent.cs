@@ -101,7 +101,6 @@ namespace Unity.MLAgents
         System.Random m_PolicyRandom = new System.Random(0);
 
         public EnvironmentParameters EnvironmentParameters { get; } = new EnvironmentParameters();
-        public int TotalStepCount { get; private set; }
 
         // Seed of the stand-in policy (the random "trainer"); setting it reseeds.
         public int Seed
@@ -110,13 +109,12 @@ namespace Unity.MLAgents
             set { m_Seed = value; m_PolicyRandom = new System.Random(value); }
         }
 
-        // Called by EngineLoop.Reset: forgets agents and queued decisions, zeroes the step count,
+        // Called by EngineLoop.Reset: forgets agents and queued decisions,
         // clears the environment parameters and reseeds the policy from Seed.
         public void Reset()
         {
             m_Agents.Clear();
             m_Queue.Clear();
-            TotalStepCount = 0;
             EnvironmentParameters.Clear();
             m_PolicyRandom = new System.Random(m_Seed);
         }
@@ -155,7 +153,6 @@ namespace Unity.MLAgents
                 a.m_DecisionRequested = false;
                 EngineLoop.Guard(() => Decide(a), a.GetType().Name + " decision");
             }
-            TotalStepCount++;
         }
 
         void Decide(Agent agent)

@@ -34,12 +34,8 @@ namespace UnityEngine
         static long s_InvokeSeq;
         static bool s_InStep;
 
-        // Exceptions thrown by game callbacks; like Unity they are logged and the loop goes on,
-        // unless RethrowExceptions is set.
+        // Exceptions thrown by game callbacks; like Unity they are logged and the loop goes on.
         public static IReadOnlyList<Exception> Exceptions => s_Exceptions;
-        public static bool RethrowExceptions { get; set; }
-        public static bool InStep => s_InStep;
-        public static int StepCount { get; private set; }
 
         internal static bool CreatingPrefab => s_Contexts.Count > 0 && s_Contexts.Peek().Mode == Mode.Prefab;
 
@@ -57,7 +53,6 @@ namespace UnityEngine
             s_PendingDestroy.Clear();
             s_Invokes.Clear();
             s_Exceptions.Clear();
-            StepCount = 0;
             Time.Reset();
             Resources.Clear();
             Random.InitState(0);
@@ -100,7 +95,6 @@ namespace UnityEngine
                 s_Behaviours.RemoveAll(b => b.m_Destroyed);
                 s_GameObjects.RemoveAll(g => g.m_Destroyed);
                 Time.EndStep();
-                StepCount++;
             }
             finally { s_InStep = false; }
         }
@@ -400,7 +394,6 @@ namespace UnityEngine
         static void Report(Exception e, string where)
         {
             s_Exceptions.Add(e);
-            if (RethrowExceptions) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e).Throw();
             Console.Out.WriteLine($"[Error] {e.GetType().Name} in {where}: {e.Message}\n{e.StackTrace}");
         }
     }
@@ -451,20 +444,17 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static float deltaTime => s_StepDelta >= 0 ? s_StepDelta : fixedDeltaTime * timeScale;
-        public static int frameCount { get; private set; }
 
         internal static void BeginStep() => s_StepDelta = fixedDeltaTime * timeScale;
         internal static void EndStep()
         {
             s_Time += s_StepDelta;
             s_StepDelta = -1f;
-            frameCount++;
         }
         internal static void Reset()
         {
             s_Time = 0;
             s_StepDelta = -1f;
-            frameCount = 0;
             fixedDeltaTime = 0.02f;
             timeScale = 1f;
         }
