@@ -42,7 +42,7 @@ public class EnemyComponent : MonoBehaviour
     private bool m_IsArrive = false;
     private bool m_IsStop = false;
     private bool m_IsGoal = false;
-    private float m_CurrentHP;
+    protected float m_CurrentHP;
     private float m_TotalHP;
     private float m_Speed;
     private SpriteRenderer m_SpriteRenderer;
@@ -446,6 +446,7 @@ public class EnemyComponent : MonoBehaviour
     /// </summary>
     protected virtual void Update()
     {
+        if (m_CurrentHP == 0f) return; // removed by Death or DeathByReset earlier in this frame
         transform.forward = Camera.main.transform.forward;
         m_GameUIManager.UpdateHpBarPosition(gameObject.GetInstanceID(), transform.position);
         m_CurrentIndex = m_Map.GetBlockIndex(transform.position);

@@ -182,6 +182,7 @@ public class RangedFloorEnemy : EnemyComponent, IBlockableEnmey, IRangedEnemy
     /// </summary>
     protected override void Update()
     {
+        if (m_CurrentHP == 0f) return; // removed by Death or DeathByReset earlier in this frame
         m_CurrentIndex = m_Map.GetBlockIndex(transform.position);
         transform.forward = Camera.main.transform.forward;
         m_GameUIManager.UpdateHpBarPosition(gameObject.GetInstanceID(), transform.position);

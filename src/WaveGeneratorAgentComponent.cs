@@ -154,7 +154,7 @@ public class WaveGeneratorAgentComponent : Agent
         // 空のWaveInfo = ゲーム上のWave要素削除
         if (enemyCode == 0)
         {
-            WaveManager.RemoveWave(waveIndex);
+            if (waveIndex < WaveManager.WaveInfoList.Count) WaveManager.RemoveWave(waveIndex);
             return;
         }
 

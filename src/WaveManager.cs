@@ -377,8 +377,8 @@ public class WaveManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Schedules waves from index up to and including the first one with LastWaveInStage == 1. Such
-    /// a wave must exist at or after index, or the loop runs past the end of the list.
+    /// Schedules waves from index up to and including the first one with LastWaveInStage == 1, or
+    /// the list's last wave if none is flagged.
     /// </summary>
     public void StartWave(int index)
     {
@@ -392,7 +392,7 @@ public class WaveManager : MonoBehaviour
         bool flagEnd = false;
         while (!flagEnd)
         {
-            if (WaveInfoList[i].LastWaveInStage == 1) // last one
+            if (WaveInfoList[i].LastWaveInStage == 1 || i == WaveInfoList.Count - 1) // last one
             {
                 flagEnd = true;
                 m_LastEnmeiesInStage = WaveInfoList[i].EnemyNum;
@@ -402,7 +402,7 @@ public class WaveManager : MonoBehaviour
             // instead of sharing i.
             string enemyCode = WaveInfoList[i].EnemyCode;
             Route route = WaveInfoList[i].Route;
-            int lastOne = WaveInfoList[i].LastWaveInStage;
+            int lastOne = flagEnd ? 1 : 0;
             int waveInfoIndex = i;
             
             Timer.Instance.AddTimeTask(() => instantiateEnemy(enemyCode, route, lastOne, waveInfoIndex), WaveInfoList[i].WaveStartTime, WaveInfoList[i].IntervalTime, WaveInfoList[i].EnemyNum);

@@ -350,4 +350,18 @@ public class CombatTests
             Assert.Empty(EngineLoop.Exceptions);
         }
     }
+
+    [Fact]
+    public void AnEnemyRemovedByTheGameOverDoesNotHitTheNextRound()
+    {
+        var scene = TestScene.Start(configure: s => s.AgentComponent.TimeBetweenDecisionsAtInference = 1e9f);
+        var map = scene.GameManager.MapManager.Map;
+        map.CurrentMapHP = 1;
+        // Two enemies on the same route reach the end in the same frame; the first ends the round.
+        scene.GameManager.EnemyManager.InstantiateEnemy("01", new WaveInfo("01", 1, 0, 0, 0, "D7-D8").Route, 0);
+        scene.GameManager.EnemyManager.InstantiateEnemy("01", new WaveInfo("01", 1, 0, 0, 0, "D7-D8").Route, 0);
+        EngineLoop.Run(30, () => scene.GameManager.EpisodeCount > 0);
+        Assert.Equal(map.MaxMapHP, map.CurrentMapHP);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
 }

@@ -6,7 +6,7 @@ using Xunit;
 
 public class GeneratorTests
 {
-    static ActionBuffers actions(params int[] discrete) => new ActionBuffers(new float[0], discrete);
+    static ActionBuffers actions(params int[] discrete) => new ActionBuffers(new float[1], discrete);
 
     static SceneBuilder start(string mode, System.Action<SceneBuilder> configure = null) =>
         TestScene.Start(new Dictionary<string, float> { { mode, 1 } }, configure);
@@ -134,5 +134,37 @@ public class GeneratorTests
         EngineLoop.Run(125);
         Assert.True(randomWaves.Count > 5);
         Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    static SceneBuilder solvingWithFrozenWaveGenerator()
+    {
+        var scene = start("generator_train_map_wave");
+        EngineLoop.Run(60, () => scene.GameManager.GameUIManager.StateText.text == "Solving");
+        scene.WaveGeneratorAgentComponent.enabled = false;
+        return scene;
+    }
+
+    [Fact]
+    public void AStageEndsWithTheLastWaveWhenTheFlaggedOneIsChanged()
+    {
+        var scene = solvingWithFrozenWaveGenerator();
+        var waves = scene.GameManager.WaveManager.WaveInfoList;
+        // A change writes LastWaveInStage 0 over the only flagged wave, the last one.
+        scene.WaveGeneratorAgentComponent.OnActionReceived(actions(waves.Count - 1, 1, 1, 0, 0));
+        Assert.DoesNotContain(waves, w => w.LastWaveInStage == 1);
+        // The game over's reset schedules the stage again, and the next round plays.
+        EngineLoop.Run(300, () => scene.GameManager.EpisodeCount > 0);
+        EngineLoop.Run(5);
+        Assert.Empty(EngineLoop.Exceptions);
+        Assert.NotEmpty(scene.GameManager.EnemyManager.EnemyInGameList);
+    }
+
+    [Fact]
+    public void RemovingOnTheAddSlotRemovesNothing()
+    {
+        var scene = solvingWithFrozenWaveGenerator();
+        var waves = new List<WaveInfo>(scene.GameManager.WaveManager.WaveInfoList);
+        scene.WaveGeneratorAgentComponent.OnActionReceived(actions(waves.Count, 0, 1, 0, 0));
+        Assert.Equal(waves, scene.GameManager.WaveManager.WaveInfoList);
     }
 }
