@@ -354,7 +354,7 @@ public class CombatTests
     [Fact]
     public void AnEnemyRemovedByTheGameOverDoesNotHitTheNextRound()
     {
-        var scene = TestScene.Start(configure: s => s.AgentComponent.TimeBetweenDecisionsAtInference = 1e9f);
+        var scene = start();
         var map = scene.GameManager.MapManager.Map;
         map.CurrentMapHP = 1;
         // Two enemies on the same route reach the end in the same frame; the first ends the round.
