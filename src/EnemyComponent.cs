@@ -219,7 +219,8 @@ public class EnemyComponent : MonoBehaviour
     }
 
     /// <summary>
-    /// Each overlapping daze schedules its own recovery, so the earliest one clears the stop.
+    /// Each overlapping daze schedules its own recovery, so the earliest one clears the stop,
+    /// unless the enemy is still waiting out a stay time at a waypoint.
     /// </summary>
     public void OnDaze(float duration)
     {
@@ -229,7 +230,7 @@ public class EnemyComponent : MonoBehaviour
 
     void recoverDaze()
     {
-        m_IsStop = false;
+        m_IsStop = IsInvoking("increaseRouteIndex");
     }
 
     /// <summary>
@@ -257,6 +258,7 @@ public class EnemyComponent : MonoBehaviour
             m_EnemyManager.RangedEnmeyInGameList.Remove(m_IRangedEnemy);
         }
         CancelInvoke("AttackOperator");
+        Destroy(LineRenderer.material);
         m_GameUIManager.RemoveHpBar(gameObject.GetInstanceID());
         m_GameUIManager.UpdateEnemiesCounter();
         // Only the enemy flagged as last in its wave triggers the wave-death callback.
@@ -286,6 +288,7 @@ public class EnemyComponent : MonoBehaviour
             m_EnemyManager.RangedEnmeyInGameList.Remove(m_IRangedEnemy);
         }
         CancelInvoke("AttackOperator");
+        Destroy(LineRenderer.material);
         m_GameUIManager.RemoveHpBar(gameObject.GetInstanceID());
         Destroy(gameObject);
     }
@@ -301,7 +304,7 @@ public class EnemyComponent : MonoBehaviour
         if(m_RouteIndex+1 < m_Route.Length)
         {
             m_RouteIndex += 1;
-            m_IsStop = false;
+            m_IsStop = IsInvoking("recoverDaze");
             m_IsArrive = false;
         }
         else
@@ -321,7 +324,7 @@ public class EnemyComponent : MonoBehaviour
             m_Distance = Vector3.Distance(transform.position, m_Route.PositionList[m_RouteIndex]);
         }
 
-        transform.position = Vector3.MoveTowards(transform.position, m_Route.PositionList[m_RouteIndex], m_Speed * Time.deltaTime);
+        if (!m_IsStop) transform.position = Vector3.MoveTowards(transform.position, m_Route.PositionList[m_RouteIndex], m_Speed * Time.deltaTime);
         if(!m_IsGoal)
         {
             if (m_Distance < 0.1f && m_RouteIndex < m_Route.Length && !m_IsStop && m_CurrentIndex == m_Route.BlockIndexList[m_RouteIndex])

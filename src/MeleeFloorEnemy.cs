@@ -18,8 +18,8 @@ public class MeleeFloorEnemy : EnemyComponent , IBlockableEnmey, IMeleeEnemy
 
 
     /// <summary>
-    /// Keeps the current blocker if already blocked. The first hit lands 0.5 s after blocking
-    /// starts.
+    /// Keeps the current blocker and its attack chain if already blocked. The first hit lands
+    /// 0.5 s after blocking starts.
     /// </summary>
     public void BlockCheck()
     {
@@ -27,7 +27,7 @@ public class MeleeFloorEnemy : EnemyComponent , IBlockableEnmey, IMeleeEnemy
         {
             m_BlockingOperator = m_OperatorManager.BlockCheck(m_CurrentIndex, this);
         }
-        if(m_BlockingOperator != null)
+        if(m_BlockingOperator != null && !m_IsBlocked)
         {
             m_IsBlocked = true;
             Invoke("AttackOperator", 0.5f);

@@ -157,8 +157,8 @@ public class OperatorComponent : MonoBehaviour
     public float Damage(float enemyATK, bool isMagicAttack)
     {
         (float realCost, float prevCost) = Operator.OnDamage(enemyATK, isMagicAttack);
-        // A negative result from OnDamage means the unit died; any value of zero or more is the
-        // damage actually taken.
+        // A negative result from OnDamage means the unit died; otherwise it gives the HP fraction
+        // left and the damage actually taken.
         if (realCost >= 0)
         {
             m_OperatorManager.OnDamage(Operator.OperatorInfo.StaticOperatorInfo.OperatorCode, realCost);
@@ -168,7 +168,7 @@ public class OperatorComponent : MonoBehaviour
                 healer.AddOperatorNeedHeal(this);
             }
             m_OperatorManager.UpdateInfoWhenDamege(Operator.Index, prevCost, false);
-            return realCost;
+            return prevCost;
         }
         else
         {

@@ -36,10 +36,10 @@ public class RangedFloorEnemy : EnemyComponent, IBlockableEnmey, IRangedEnemy
         {
             m_BlockingOperator = m_OperatorManager.BlockCheck(m_CurrentIndex, this);
         }
+        // The blocker is shot through findTarget, so no second, melee attack chain starts here.
         if (m_BlockingOperator != null)
         {
             m_IsBlocked = true;
-            Invoke("AttackOperator", 0.5f);
         }
     }
 
@@ -52,6 +52,8 @@ public class RangedFloorEnemy : EnemyComponent, IBlockableEnmey, IRangedEnemy
 
     public float DoAttackOperator()
     {
+        // A target that left the map after the shot was aimed is no longer in the distance list.
+        if (!m_OperatorDistanceDict.ContainsKey(m_TargetOperatorComponent)) return -1;
         return m_TargetOperatorComponent.Damage(EnemyInfo.ATK, EnemyInfo.IsMagicAttack);
     }
 

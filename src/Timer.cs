@@ -54,15 +54,15 @@ public class Timer : MonoBehaviour
 
     public void AddTimeTask(Action _callback, float _delayTime, float _intervalTime, int _count = 1)
     {
-        // The delay is measured in game-speed-scaled time; for example, at speed 2 after 3
-        // seconds, a delay of 4 fires when timeSpend times 2 reaches 10.
+        // The delay is measured in game time, which timeScale already speeds up; for example,
+        // after 3 seconds, a delay of 4 fires when timeSpend reaches 7.
         Time.timeScale = Global.GameSpeed;
         timeTaskList.Add(new TimeTask()
         {
             Callback = _callback,
             DelayTime = _delayTime,
             IntervalTime = _intervalTime,
-            DestTime = timeSpend * Global.GameSpeed + _delayTime,
+            DestTime = timeSpend + _delayTime,
             Count = _count
         });
     }
@@ -75,9 +75,8 @@ public class Timer : MonoBehaviour
             for (int i = 0; i < timeTaskList.Count; i++)
             {
                 TimeTask task = timeTaskList[i];
-                // Tasks are compared against the scaled clock, so a change to GameSpeed also
-                // shifts the effective due times of tasks already queued.
-                if (timeSpend * Global.GameSpeed >= task.DestTime)
+                // timeSpend sums fixed steps, so it is game time at any GameSpeed.
+                if (timeSpend >= task.DestTime)
                 {
                     task.Callback?.Invoke();
                     // A count of 0 or less never decrements, so such a task repeats indefinitely.

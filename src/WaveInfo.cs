@@ -40,8 +40,9 @@ public struct WaveInfo
             if (block.Contains(":"))
             {
                 string[] items = block.Split(':');
-                // float.Parse uses the current culture and throws on malformed text.
-                Route.StayTime.Add(float.Parse(items[1]));
+                // Parsed with a dot as the decimal separator whatever the culture; throws on
+                // malformed text.
+                Route.StayTime.Add(float.Parse(items[1], System.Globalization.CultureInfo.InvariantCulture));
                 Route.BlockIndexList.Add(items[0]);
             }
             else

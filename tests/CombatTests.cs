@@ -364,4 +364,74 @@ public class CombatTests
         Assert.Equal(map.MaxMapHP, map.CurrentMapHP);
         Assert.Empty(EngineLoop.Exceptions);
     }
+
+    /// <summary>
+    /// Spawns an enemy on a route the way a wave does, after the waves were cleared.
+    /// </summary>
+    static EnemyComponent spawn(SceneBuilder scene, string enemyCode, string route)
+    {
+        scene.GameManager.EnemyManager.InstantiateEnemy(enemyCode, new WaveInfo(enemyCode, 1, 0, 0, 0, route).Route, 0);
+        EngineLoop.Step();
+        return scene.GameManager.EnemyManager.EnemyInGameList.Last();
+    }
+
+    [Fact]
+    public void ADazedEnemyStandsStillAndKeepsToItsRouteAfterAStay()
+    {
+        var scene = start();
+        Timer.Instance.onResetGame(false);
+        var soldier = spawn(scene, "01", "D1-D3:1-B3-B8");
+        EngineLoop.Run(0.5f);
+        var position = soldier.transform.position;
+        soldier.OnDaze(0.5f);
+        EngineLoop.Run(0.4f);
+        Assert.Equal(position, soldier.transform.position);
+        // Dazed while it waits on D3, and the daze ends before the stay: it still turns up to B3.
+        EngineLoop.Run(10, () => soldier.CurrentIndex == "D3");
+        EngineLoop.Run(0.5f);
+        soldier.OnDaze(0.2f);
+        var cells = new List<string>();
+        EngineLoop.Run(4, () => { if (cells.LastOrDefault() != soldier.CurrentIndex) cells.Add(soldier.CurrentIndex); return false; });
+        Assert.Equal(new[] { "D3", "C3", "B3", "B4" }, cells.Take(4));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void BlockedEnemiesHitOncePerIntervalAndAShotAtARetreatedOperatorMisses()
+    {
+        var scene = start();
+        Timer.Instance.onResetGame(false);
+        var cardigan = place(scene, CARDIGAN, "D4", Toward.Right);
+        var soldier = spawn(scene, "01", "D1-D8");
+        var archer = spawn(scene, "B1", "D1-D8");
+        EngineLoop.Run(10, () => soldier.IBlockableEnmey.IsBlocked && archer.IBlockableEnmey.IsBlocked);
+        // What every drop and retreat does: the blocked enemies are checked again.
+        scene.GameManager.EnemyManager.BlockCheck();
+        // Soldier hits take 9 HP of Cardigan, archer hits 7.5.
+        var hits = new List<(float time, float damage)>();
+        float hp = cardigan.Operator.GetCurrentHp();
+        EngineLoop.Run(4, () =>
+        {
+            if (cardigan.Operator.GetCurrentHp() < hp) hits.Add((Time.time, hp - cardigan.Operator.GetCurrentHp()));
+            hp = cardigan.Operator.GetCurrentHp();
+            return false;
+        });
+        foreach (var (damage, interval) in new[] { (9f, 2f), (7.5f, 2.5f) })
+        {
+            var times = hits.Where(h => h.damage == damage).Select(h => h.time).ToList();
+            Assert.NotEmpty(times);
+            for (int i = 1; i < times.Count; i++)
+                Assert.True(times[i] - times[i - 1] > interval - 0.05f, $"{damage}: {string.Join(",", times)}");
+        }
+
+        // An archer aims at Kroos, which retreats before the shot lands.
+        waitForCost(scene, KROOS);
+        var kroos = place(scene, KROOS, "C2", Toward.Up);
+        var archer2 = (RangedFloorEnemy)spawn(scene, "B1", "D1-D8");
+        EngineLoop.Run(10, () => archer2.IsAttacking && archer2.TargetOperatorComponent == kroos);
+        operators(scene).OperaotrOut(kroos);
+        EngineLoop.Run(0.5f);
+        Assert.Equal(kroos.Operator.GetMaxHp(), kroos.Operator.GetCurrentHp());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
 }

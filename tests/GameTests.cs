@@ -10,9 +10,11 @@ public class GameTests
     public void LevelTestPlaysToGameOverAndStartsTheNextEpisode()
     {
         SceneBuilder scene = null;
+        string firstCounts = null;
         var log = TestScene.CaptureLog(() =>
         {
             scene = TestScene.Start(configure: s => s.AgentComponent.TimeBetweenDecisionsAtInference = 1000);
+            firstCounts = nextWaveCounts(scene);
             EngineLoop.Run(120, () => scene.GameManager.EpisodeCount > 0);
         });
         Assert.Empty(EngineLoop.Exceptions);
@@ -24,6 +26,18 @@ public class GameTests
         Assert.Equal(3, scene.GameManager.MapManager.Map.CurrentMapHP);
         Assert.Equal("03", scene.GameManager.GameUIManager.MapHPText.text);
         Assert.Empty(scene.GameManager.EnemyManager.EnemyInGameList);
+        // The next round's observation shows the first waves' enemies again.
+        Assert.Equal(firstCounts, nextWaveCounts(scene));
+    }
+
+    static string nextWaveCounts(SceneBuilder scene)
+    {
+        var map = scene.GameManager.MapManager.Map;
+        var counts = new List<int>();
+        for (int row = 0; row < map.Height; row++)
+            for (int col = 0; col < map.Width; col++)
+                counts.Add(scene.GameManager.WaveManager.NextWaveEnemyCounts.GetValue(row, col));
+        return string.Join(",", counts);
     }
 
     [Fact]
@@ -61,6 +75,12 @@ public class GameTests
         // The only way down from row D to row B passes C3 or C6, as the row between is high ground.
         Assert.True(path.Contains("C3") || path.Contains("C6"));
         Assert.DoesNotContain(path, index => map.BlockIndexToBlockMap[index].Type == BlockType.High);
+        // A second search on the same nodes, back from the end.
+        var back = finder.FindPath("B8", "D1", false, false);
+        Assert.Equal(("B8", "D1"), (back[0], back[back.Count - 1]));
+        // High ground can't be reached; a path to where it starts is that one block.
+        Assert.Empty(finder.FindPath("D1", "E1", false, false));
+        Assert.Equal(new[] { "D1" }, finder.FindPath("D1", "D1", false, true));
     }
 
     [Fact]

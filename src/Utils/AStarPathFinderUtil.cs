@@ -179,17 +179,20 @@ namespace Utils
         }
         
         /// <summary>
-        /// Returns the path from start to end. Search stops as soon as the end enters the open
-        /// list, so the route is not guaranteed to be the shortest.
+        /// Returns the path from start to end, or an empty list if the end can't be reached. Search
+        /// stops as soon as the end enters the open list, so the route is not guaranteed to be the
+        /// shortest.
         /// </summary>
         public List<string> FindPath(string start, string end, bool isDrone, bool isOnlyJumpPoint)
         {
             List<AStarNode> openList = new List<AStarNode>();
             List<AStarNode> closeList = new List<AStarNode>();
-            // G, H and Parent remain on shared nodes from earlier calls, and the start's old
-            // Parent is not cleared.
+            // G, H and Parent remain on shared nodes from earlier calls; every node but the start
+            // gets new ones when it is opened, and the start's are cleared here.
             AStarNode startNode = m_BlockIndexToAStarNodeMap[start];
             AStarNode endNode = m_BlockIndexToAStarNodeMap[end];
+            startNode.Parent = null;
+            startNode.G = 0;
 
             // Path blocks stack
             Stack<string> blocksForward = new Stack<string>();
@@ -227,6 +230,8 @@ namespace Utils
                 }
                 if (openList.Contains(endNode)) { break; }
             }
+            // An end that the search never opened can't be reached: there is no path.
+            if (endNode != startNode && !openList.Contains(endNode)) { return blocksBackwardList; }
 
             // Construct forward block stack
             for (AStarNode node = endNode; node != null; node = node.Parent)
@@ -236,8 +241,8 @@ namespace Utils
             }
 
             // Jump-point mode keeps only blocks where the direction changes, plus the final block;
-            // it needs a path of at least two blocks.
-            if(isOnlyJumpPoint)
+            // a path of one block is kept as it is.
+            if(isOnlyJumpPoint && blocksForward.Count > 1)
             {
                 string blockLast = blocksForward.Pop();
                 Direction directionLast = directionForward.Pop();
