@@ -139,7 +139,7 @@ public class SceneBuilder
         WaveGeneratorAgentComponent.TimeBetweenDecisionsAtInference = 1f;
         // Its start and end branches index the map's start and end lists unmasked, so they take the
         // fewest starts and ends that a generated map has.
-        behavior(waveGeneratorObject, "WaveGenerator", new ActionSpec(1, new[] { 26, 101, 11, GeneratorSetting.StartRange.Item1, GeneratorSetting.EndRange.Item1 }));
+        behavior(waveGeneratorObject, "WaveGenerator", new ActionSpec(2, new[] { 26, 101, 11, GeneratorSetting.StartRange.Item1, GeneratorSetting.EndRange.Item1 }));
 
         PerspectiveSwitch = new GameObject("PerspectiveSwitch").AddComponent<PerspectiveSwitch>();
         PerspectiveSwitch.mainCamera = camera;

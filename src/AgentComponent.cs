@@ -265,7 +265,7 @@ public class AgentComponent : Agent
                 string blockIndex = MapManager.Map.GetBlockIndex(row, col);
                 // Direction is taken from the same offset modulo 4, plus 1, so it falls in 1..4
                 // and never takes the Toward value 0.
-                Toward toward = (Toward) ((action - RETREAT_ACTION - ACTIVATE_SKILL_ACTION) % 4 + 1);
+                Toward toward = (Toward) ((action - 1 - RETREAT_ACTION - ACTIVATE_SKILL_ACTION) % 4 + 1);
                 Debug.LogFormat("MyLog-Episode-{0}-{1}", GameManager.EpisodeCount, Global.LOG_DROP_OPERATOR);
                 if (ExtraLog)
                 {

@@ -183,8 +183,7 @@ public class PlainAgentSensor : ISensor
                     int opsBlockCounts = this.m_OperatorManager.BlockCounts.GetValue(row, col);
                     for (int i = 0; i < NUM_BLOCK_COUNTS; i++)
                         writer[disCh++] = i == opsBlockCounts ? 1f : 0f;
-                    // The order here is HP, Def, MagicDef; the PNG path writes Def, MagicDef, HP
-                    // instead.
+                    // The order here is HP, Def, MagicDef, as in the PNG path.
                     writer[disCh++] = m_OperatorManager.OperatorHp.GetNormalizedValue(row, col);
                     writer[disCh++] = m_OperatorManager.OperatorDef.GetNormalizedValue(row, col);
                     writer[disCh++] = m_OperatorManager.OperatorMagicDef.GetNormalizedValue(row, col);
@@ -410,9 +409,9 @@ public class PlainAgentSensor : ISensor
                 output.AddRange(texture.EncodeToPNG());
             }
         }
-        textureEncoder.EncodeToHeatMapTexture((row, col) => m_OperatorManager.OperatorDef.GetNormalizedValue(row, col),
+        textureEncoder.EncodeToHeatMapTexture((row, col) => m_OperatorManager.OperatorHp.GetNormalizedValue(row, col),
+            (row, col) => m_OperatorManager.OperatorDef.GetNormalizedValue(row, col), 
             (row, col) => m_OperatorManager.OperatorMagicDef.GetNormalizedValue(row, col), 
-            (row, col) => m_OperatorManager.OperatorHp.GetNormalizedValue(row, col), 
             texture);
         output.AddRange(texture.EncodeToPNG());
 
@@ -470,7 +469,7 @@ public class PlainAgentSensor : ISensor
 
     public CompressionSpec GetCompressionSpec()
     {
-        return new CompressionSpec(this.GetCompressionType());
+        return new CompressionSpec(this.GetCompressionType(), GetCompressedChannelMapping());
     }
 
     public string GetName()

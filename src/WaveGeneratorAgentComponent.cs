@@ -147,9 +147,9 @@ public class WaveGeneratorAgentComponent : Agent
         int endBlock = actionBuffers.DiscreteActions[4];
 
         // The first continuous action is clamped to [0, 1] and scaled, so 0.5 gives a 60-second
-        // start; both values below read this same action.
+        // start; the second gives the interval the same way.
         float WaveStartTimeVal = MAX_WAVE_START_TIME * Mathf.Clamp(actionBuffers.ContinuousActions[0], 0, 1);
-        float intervalTimeVal = MAX_INTERVAL_TIME * Mathf.Clamp(actionBuffers.ContinuousActions[0], 0, 1);
+        float intervalTimeVal = MAX_INTERVAL_TIME * Mathf.Clamp(actionBuffers.ContinuousActions[1], 0, 1);
 
         // 空のWaveInfo = ゲーム上のWave要素削除
         if (enemyCode == 0)

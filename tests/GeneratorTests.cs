@@ -6,7 +6,7 @@ using Xunit;
 
 public class GeneratorTests
 {
-    static ActionBuffers actions(params int[] discrete) => new ActionBuffers(new float[1], discrete);
+    static ActionBuffers actions(params int[] discrete) => new ActionBuffers(new float[2], discrete);
 
     static SceneBuilder start(string mode, System.Action<SceneBuilder> configure = null) =>
         TestScene.Start(new Dictionary<string, float> { { mode, 1 } }, configure);
@@ -160,11 +160,15 @@ public class GeneratorTests
     }
 
     [Fact]
-    public void RemovingOnTheAddSlotRemovesNothing()
+    public void OnTheAddSlotARemoveDoesNothingAndAnAddTakesItsOwnTimes()
     {
         var scene = solvingWithFrozenWaveGenerator();
         var waves = new List<WaveInfo>(scene.GameManager.WaveManager.WaveInfoList);
         scene.WaveGeneratorAgentComponent.OnActionReceived(actions(waves.Count, 0, 1, 0, 0));
         Assert.Equal(waves, scene.GameManager.WaveManager.WaveInfoList);
+        // The start time (of 120 s) and the interval (of 20 s) come from the two continuous actions.
+        scene.WaveGeneratorAgentComponent.OnActionReceived(new ActionBuffers(new[] { 0.5f, 0.25f }, new[] { waves.Count, 1, 3, 0, 0 }));
+        var added = scene.GameManager.WaveManager.WaveInfoList[waves.Count];
+        Assert.Equal((3, 60f, 5f), (added.EnemyNum, added.WaveStartTime, added.IntervalTime));
     }
 }

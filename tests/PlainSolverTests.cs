@@ -186,4 +186,19 @@ public class PlainSolverTests
         Assert.Equal(1f, data[offMap + 92 + (int)ManualActivateSkillState.OutOfMap]);
         Assert.Equal(0f, data[offMap + 89]);
     }
+
+    [Fact]
+    public void ThePlainPngObservationDecodesToTheChannelsThatWriteGives()
+    {
+        var scene = TestScene.Start(new Dictionary<string, float> { { "solver_inference", 1 }, { "plain_action", 1 } }, s =>
+        {
+            s.PlainAgentComponent.TimeBetweenDecisionsAtInference = 1000;
+            s.PlainAgentSensorComponent.ObservationType = ArknightObservationType.CompressedVisual;
+        });
+        act(scene, drop(0, 3), low: 0);
+        EngineLoop.Run(3);
+        var decoded = TestScene.DecodePng(scene.PlainAgentSensorComponent.CreateSensors()[0], 103);
+        scene.PlainAgentSensorComponent.ObservationType = ArknightObservationType.UncompressedVisual;
+        TestScene.AssertDecodedEqualsWrite(decoded, TestScene.Write(scene.PlainAgentSensorComponent.CreateSensors()[0], 103), 103);
+    }
 }

@@ -27,12 +27,7 @@ public class VisualSolverTests
     static void act(SceneBuilder scene, int row, int col, int action) =>
         scene.AgentComponent.OnActionReceived(new ActionBuffers(new float[0], new[] { row, col, action }));
 
-    static float[] write(ISensor sensor)
-    {
-        var data = new float[15 * 15 * CHANNELS];
-        Assert.Equal(data.Length, sensor.Write(new ObservationWriter(data, sensor.GetObservationSpec().Shape)));
-        return data;
-    }
+    static float[] write(ISensor sensor) => TestScene.Write(sensor, CHANNELS);
 
     [Fact]
     public void TheSolverPlacesOperatorsThatFightUntilGameOverAndStartsTheNextEpisode()
@@ -122,7 +117,7 @@ public class VisualSolverTests
         Assert.Contains("MyLog-Episode-0-2", log);
         var vanilla = Assert.IsType<VanillaComponent>(Assert.Single(operators.DroppedOperatorList));
         Assert.Equal("D2", vanilla.Operator.Index);
-        Assert.Equal(Toward.Up, vanilla.Operator.Toward);
+        Assert.Equal(Toward.Right, vanilla.Operator.Toward);
         Assert.Equal(Global.REWARD_TAKE_ACTION, agent.GetCumulativeReward());
 
         act(scene, 0, 0, 6); // Plume is Low, E1 is High
@@ -152,35 +147,9 @@ public class VisualSolverTests
         var scene = startQuiet(s => s.ArknightSensorComponent.ObservationType = ArknightObservationType.CompressedVisual);
         act(scene, 1, 1, 2);
         EngineLoop.Run(3);
-        var sensor = scene.ArknightSensorComponent.CreateSensors()[0];
-        var spec = sensor.GetCompressionSpec();
-        Assert.Equal(SensorCompressionType.PNG, spec.SensorCompressionType);
-        var png = sensor.GetCompressedObservation();
-
-        // The PNGs follow one another; each holds three channels, which the mapping places.
-        var signature = new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A };
-        var starts = Enumerable.Range(0, png.Length - 7).Where(i => png.AsSpan(i, 8).SequenceEqual(signature)).ToList();
-        starts.Add(png.Length);
-        var mapping = spec.CompressedChannelMapping;
-        Assert.Equal(3 * (starts.Count - 1), mapping.Length);
-        var decoded = new float[15 * 15 * CHANNELS];
-        for (int image = 0; image < starts.Count - 1; image++)
-        {
-            var pixels = ImageResult.FromMemory(png[starts[image]..starts[image + 1]], ColorComponents.RedGreenBlue).Data;
-            for (int c = 0; c < 3; c++)
-            {
-                int channel = mapping[image * 3 + c];
-                if (channel < 0) continue;
-                for (int p = 0; p < 15 * 15; p++)
-                    decoded[p * CHANNELS + channel] = pixels[p * 3 + c] / 255f;
-            }
-        }
-
+        var decoded = TestScene.DecodePng(scene.ArknightSensorComponent.CreateSensors()[0], CHANNELS);
         scene.ArknightSensorComponent.ObservationType = ArknightObservationType.UncompressedVisual;
-        var expected = write(scene.ArknightSensorComponent.CreateSensors()[0]);
-        Assert.Contains(expected, v => v > 0 && v < 1); // the float channels are in play
-        for (int i = 0; i < expected.Length; i++)
-            Assert.True(Math.Abs(expected[i] - decoded[i]) < 0.003f, $"channel {i % CHANNELS} of cell {i / CHANNELS}: {expected[i]} vs {decoded[i]}");
+        TestScene.AssertDecodedEqualsWrite(decoded, write(scene.ArknightSensorComponent.CreateSensors()[0]), CHANNELS);
     }
 
     [Fact]
