@@ -12,11 +12,15 @@ public class PlainSolverTests
     /// <summary>
     /// The plain solver with its decisions left to the caller (cards 0..4 are low, 5..11 high).
     /// </summary>
-    static SceneBuilder start(bool enableMask = false)
+    static SceneBuilder start(bool enableMask = false, System.Action<SceneBuilder> configure = null)
     {
         var parameters = new Dictionary<string, float> { { "solver_inference", 1 }, { "plain_action", 1 } };
         if (enableMask) parameters["enable_mask"] = 1;
-        return TestScene.Start(parameters, s => s.PlainAgentComponent.TimeBetweenDecisionsAtInference = 1000);
+        return TestScene.Start(parameters, s =>
+        {
+            s.PlainAgentComponent.TimeBetweenDecisionsAtInference = 1000;
+            configure?.Invoke(s);
+        });
     }
 
     static void act(SceneBuilder scene, int action, int low = 0, int high = 0, int n = 0)
@@ -190,11 +194,7 @@ public class PlainSolverTests
     [Fact]
     public void ThePlainPngObservationDecodesToTheChannelsThatWriteGives()
     {
-        var scene = TestScene.Start(new Dictionary<string, float> { { "solver_inference", 1 }, { "plain_action", 1 } }, s =>
-        {
-            s.PlainAgentComponent.TimeBetweenDecisionsAtInference = 1000;
-            s.PlainAgentSensorComponent.ObservationType = ArknightObservationType.CompressedVisual;
-        });
+        var scene = start(configure: s => s.PlainAgentSensorComponent.ObservationType = ArknightObservationType.CompressedVisual);
         act(scene, drop(0, 3), low: 0);
         EngineLoop.Run(3);
         var decoded = TestScene.DecodePng(scene.PlainAgentSensorComponent.CreateSensors()[0], 103);
