@@ -307,7 +307,7 @@ public class SceneBuilder
                 var go = new GameObject(info.PrefabName);
                 go.AddComponent<LineRenderer>();
                 go.AddComponent<SpriteRenderer>();
-                if (info.PrefabName.StartsWith("Enemy_D")) go.AddComponent<DroneEnmey>();
+                if (info.PrefabName.StartsWith("Enemy_D")) go.AddComponent<DroneEnemy>();
                 else if (info.AttackType == EnemyAttackType.LongDistance) go.AddComponent<RangedFloorEnemy>();
                 else go.AddComponent<MeleeFloorEnemy>();
                 return go;

@@ -51,7 +51,7 @@ public class ChartManager : SerializedMonoBehaviour
     {
         ChartName.ManualActivateSkillStates,ChartName.BlockType
     };
-    HashSet<ChartName> m_FLoatChart = new HashSet<ChartName>()
+    HashSet<ChartName> m_FloatChart = new HashSet<ChartName>()
     {
         ChartName.OperatorHp,ChartName.EnemyHp
     };
@@ -75,7 +75,7 @@ public class ChartManager : SerializedMonoBehaviour
                 heatmapChart.visualMap.min = 0;
             }
 
-            else if (m_FLoatChart.Contains(chartName))
+            else if (m_FloatChart.Contains(chartName))
             {
                 heatmapChart.visualMap.max = 1;
                 heatmapChart.visualMap.min = 0;
@@ -98,7 +98,7 @@ public class ChartManager : SerializedMonoBehaviour
                         heatmapChart.AddData(0,new List<float>() { i, j, dataNameInt }, m_OneHotChartNameToDataNums[chartName][dataNameInt]);
                     }
 
-                    else if (m_FLoatChart.Contains(chartName))
+                    else if (m_FloatChart.Contains(chartName))
                     {
                         // Float charts start at zero, with a letter-plus-number label such as "B3"
                         // for row 2, column 3.

@@ -18,7 +18,7 @@ public class EnemyComponent : MonoBehaviour
     public LineRenderer LineRenderer { get; set; }
     public EnemyInfo EnemyInfo { get; set; }
     public OperatorComponent UnderAttackingOperator { get; set; }
-    public IBlockableEnmey IBlockableEnmey { get; set; }
+    public IBlockableEnemy IBlockableEnemy { get; set; }
     public bool IsDrone { get; set; }
     private bool m_IsBlockable;
     /// <summary>
@@ -167,10 +167,10 @@ public class EnemyComponent : MonoBehaviour
     /// <summary>
     /// Keeps the HP grid equal to the sum of current HP of the enemies in each cell.
     /// </summary>
-    public void updateObsInfoWhenDamege(float damgeHp)
+    public void updateObsInfoWhenDamage(float damageHp)
     {
         var (r, c) = m_Map.GetRowCol(m_CurrentIndex);
-        m_Map.EnemyHp.Decrease(r, c, damgeHp);
+        m_Map.EnemyHp.Decrease(r, c, damageHp);
     }
 
     /// <summary>
@@ -195,12 +195,12 @@ public class EnemyComponent : MonoBehaviour
         {
             m_CurrentHP -= damage;
             m_GameUIManager.SetHpSliderVal(gameObject.GetInstanceID(), m_CurrentHP / m_TotalHP);
-            updateObsInfoWhenDamege(damage);
+            updateObsInfoWhenDamage(damage);
             return m_CurrentHP;
         }
         else
         {
-            m_OperatorManager.AddReward(Global.REWARD_KILL_ENMEY);
+            m_OperatorManager.AddReward(Global.REWARD_KILL_ENEMY);
             Debug.LogFormat("MyLog-Episode-{0}-{1}", m_GameManager.EpisodeCount, Global.LOG_KILL_ENEMY);
             Death();
             return -1;
@@ -248,14 +248,14 @@ public class EnemyComponent : MonoBehaviour
         {
             attackOperator.RemoveEnemiesInAttackArea(this);
         }
-        if (m_IsBlockable && IBlockableEnmey.IsBlocked)
+        if (m_IsBlockable && IBlockableEnemy.IsBlocked)
         {
-            IBlockableEnmey.BlockingOperator.GetComponent<IBlock>().BlockingEnemyDie(this);
+            IBlockableEnemy.BlockingOperator.GetComponent<IBlock>().BlockingEnemyDie(this);
             m_EnemyManager.BlockCheck();
         }
         if (m_IRangedEnemy != null)
         {
-            m_EnemyManager.RangedEnmeyInGameList.Remove(m_IRangedEnemy);
+            m_EnemyManager.RangedEnemyInGameList.Remove(m_IRangedEnemy);
         }
         CancelInvoke("AttackOperator");
         Destroy(LineRenderer.material);
@@ -278,14 +278,14 @@ public class EnemyComponent : MonoBehaviour
         {
             attackOperator.RemoveEnemiesInAttackArea(this);
         }
-        if (m_IsBlockable && IBlockableEnmey.IsBlocked)
+        if (m_IsBlockable && IBlockableEnemy.IsBlocked)
         {
-            IBlockableEnmey.BlockingOperator.GetComponent<IBlock>().BlockingEnemyDie(this);
+            IBlockableEnemy.BlockingOperator.GetComponent<IBlock>().BlockingEnemyDie(this);
             m_EnemyManager.BlockCheck();
         }
         if (m_IRangedEnemy != null)
         {
-            m_EnemyManager.RangedEnmeyInGameList.Remove(m_IRangedEnemy);
+            m_EnemyManager.RangedEnemyInGameList.Remove(m_IRangedEnemy);
         }
         CancelInvoke("AttackOperator");
         Destroy(LineRenderer.material);
@@ -365,7 +365,7 @@ public class EnemyComponent : MonoBehaviour
     {
         if (m_IsBlockable)
         {
-            if (!IBlockableEnmey.IsBlocked && (m_IRangedEnemy == null || !m_IRangedEnemy.IsAttacking))
+            if (!IBlockableEnemy.IsBlocked && (m_IRangedEnemy == null || !m_IRangedEnemy.IsAttacking))
             {
                 move();
             }
@@ -419,22 +419,22 @@ public class EnemyComponent : MonoBehaviour
         m_TotalHP = EnemyInfo.HP;
         m_CurrentHP = m_TotalHP;
         m_SpriteRenderer = GetComponent<SpriteRenderer>();
-        IBlockableEnmey iblockableEnmey = GetComponent<IBlockableEnmey>();
-        if (iblockableEnmey == null)
+        IBlockableEnemy blockableEnemy = GetComponent<IBlockableEnemy>();
+        if (blockableEnemy == null)
         {
             m_IsBlockable = false;
         }
         else
         {
             m_IsBlockable = true;
-            IBlockableEnmey = iblockableEnmey;
+            IBlockableEnemy = blockableEnemy;
         }
         m_IRangedEnemy = GetComponent<IRangedEnemy>();
         if(m_IRangedEnemy != null)
         {
-            m_EnemyManager.RangedEnmeyInGameList.Add(m_IRangedEnemy);
+            m_EnemyManager.RangedEnemyInGameList.Add(m_IRangedEnemy);
         }
-        if (GetComponent<DroneEnmey>() != null)
+        if (GetComponent<DroneEnemy>() != null)
         {
             IsDrone = true;
         }

@@ -9,7 +9,7 @@ public class EnemyManager : MonoBehaviour
 
     public List<EnemyComponent> EnemyInGameList = new List<EnemyComponent>();
 
-    public List<IRangedEnemy> RangedEnmeyInGameList = new List<IRangedEnemy>();
+    public List<IRangedEnemy> RangedEnemyInGameList = new List<IRangedEnemy>();
 
     public int SetEnemyInfoDict(Dictionary<string, EnemyInfo> enemyInfoDict)
     {
@@ -70,9 +70,9 @@ public class EnemyManager : MonoBehaviour
         foreach (var enemy in new List<EnemyComponent>(EnemyInGameList))
         {
             // Only enemies that can be blocked have this set, so the rest are skipped.
-            if (enemy.IBlockableEnmey != null)
+            if (enemy.IBlockableEnemy != null)
             {
-                enemy.IBlockableEnmey.BlockCheck();
+                enemy.IBlockableEnemy.BlockCheck();
             }
            
         }
@@ -89,7 +89,7 @@ public class EnemyManager : MonoBehaviour
 
     public void OnOperatorOut(OperatorComponent operatorComponent)
     {
-        foreach(var rangedEnemy in RangedEnmeyInGameList)
+        foreach(var rangedEnemy in RangedEnemyInGameList)
         {
             rangedEnemy.OperatorDistanceList.Remove(operatorComponent);
         }

@@ -260,7 +260,7 @@ public class GameUIManager : MonoBehaviour
         AddHpAndSkillBar(code, operatorComponent.gameObject.transform.position);
         OperatorCardComponentList[DraggingOperatorInTeamIndex].IsDropped = true;
 
-        var attackAreaIndexes = m_MapManager.Map.GetAttackAreaIndexes(blockIndex,operator_.Toward, operator_.AtackAreaInfo);
+        var attackAreaIndexes = m_MapManager.Map.GetAttackAreaIndexes(blockIndex,operator_.Toward, operator_.AttackAreaInfo);
         operator_.InitByGameUIManager(OperatorCardComponentList[DraggingOperatorInTeamIndex],attackAreaIndexes);
         return operator_;
     }
@@ -278,7 +278,7 @@ public class GameUIManager : MonoBehaviour
         AddHpAndSkillBar(code, operatorComponent.gameObject.transform.position);
         OperatorCardComponentList[operatorInTeamIndex].IsDropped = true;
         
-        var attackAreaIndexes = m_MapManager.Map.GetAttackAreaIndexes(blockIndex,operator_.Toward, operator_.AtackAreaInfo);
+        var attackAreaIndexes = m_MapManager.Map.GetAttackAreaIndexes(blockIndex,operator_.Toward, operator_.AttackAreaInfo);
         operator_.InitByGameUIManager(OperatorCardComponentList[operatorInTeamIndex],attackAreaIndexes);
         return operator_;
     }
@@ -301,7 +301,7 @@ public class GameUIManager : MonoBehaviour
         m_OperatorSkillBarDict[operatorCode].Slider.value = val;
     }
 
-    public void SetSKillBarColor(string operatorCode, Color color)
+    public void SetSkillBarColor(string operatorCode, Color color)
     {
         if (!m_OperatorSkillBarDict.Keys.Contains(operatorCode)) return;
         m_OperatorSkillBarDict[operatorCode].GameObject.transform.Find("Fill Area")

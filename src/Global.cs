@@ -40,7 +40,7 @@ public class Global
     /// above damage.
     /// </summary>
     public static float REWARD_DAMAGE_MAP_HP = -10f;
-    public static float REWARD_KILL_ENMEY = 1f;
+    public static float REWARD_KILL_ENEMY = 1f;
     public static float REWARD_OPERATOR_DIE = -5f;
     /// <summary>
     /// Larger than the action cost, so invalid actions are penalised more than valid ones.

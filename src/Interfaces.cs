@@ -19,7 +19,7 @@ public interface IAttackGainSkillPoint
     float CurrentSkillPoint { get; set; }
     bool OnAttack();
 }
-public interface IAutoActivateSKill
+public interface IAutoActivateSkill
 {
     float SkillCost { get; set; }
 }
@@ -37,7 +37,7 @@ public interface IBlock
     OperatorComponent BlockCheck(EnemyComponent enemyComponent);
     void BlockingEnemyDie(EnemyComponent enemyComponent);
 }
-public interface IBlockableEnmey
+public interface IBlockableEnemy
 {
     bool IsBlocked { get; set; }
     OperatorComponent BlockingOperator { get; set; }

@@ -200,9 +200,9 @@ public class Map
     /// Indexes not on the map are skipped, so attack areas reaching past the edge can be passed in
     /// unchanged.
     /// </summary>
-    public void SetBlocksColor(HashSet<string> atackAreaIndexes, Color color)
+    public void SetBlocksColor(HashSet<string> attackAreaIndexes, Color color)
     {
-        foreach (string index in atackAreaIndexes)
+        foreach (string index in attackAreaIndexes)
         {
             if (BlockIndexToBlockMap.Keys.Contains(index))
             {

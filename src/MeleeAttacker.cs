@@ -115,7 +115,7 @@ public class MeleeAttacker : OperatorComponent, IAttack, IBlock
         //通知被阻挡的敌人阻挡者已离场
         foreach (var enemyComponent in m_BlockingEnemyList)
         {
-            enemyComponent.IBlockableEnmey.OnBlockingOperatorDie(GetComponent<IAttack>());
+            enemyComponent.IBlockableEnemy.OnBlockingOperatorDie(GetComponent<IAttack>());
         }
     }
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Ground melee enemy that stops at a blocking operator and hits it on a timer.
 /// </summary>
-public class MeleeFloorEnemy : EnemyComponent , IBlockableEnmey, IMeleeEnemy
+public class MeleeFloorEnemy : EnemyComponent , IBlockableEnemy, IMeleeEnemy
 {
     private bool m_IsBlocked;
     private OperatorComponent m_BlockingOperator;

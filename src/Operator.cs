@@ -6,13 +6,13 @@ public class Operator
     public Toward Toward { get; set; }
     public string Index { get; set; }
     public OperatorInfo OperatorInfo;
-    public AttackAreaInfo AtackAreaInfo { get; set; }
+    public AttackAreaInfo AttackAreaInfo { get; set; }
     public int Elite { get; set; }
     public int Level { get; set; }
     public int OperatorCardIndex { get; set; }
 
     public OperatorCardComponent OperatorCardComponent { get; set; }
-    public HashSet<string> AttackAreaIndexs { get; set; }
+    public HashSet<string> AttackAreaIndexes { get; set; }
 
     private float m_CurrentHp;
     private float m_MaxHp;
@@ -27,11 +27,11 @@ public class Operator
         // list needs two entries for those.
         if (elite == 0)
         {
-            AtackAreaInfo = operatorInfo.StaticOperatorInfo.AtackAreaInfoList[0];
+            AttackAreaInfo = operatorInfo.StaticOperatorInfo.AttackAreaInfoList[0];
         }
         else
         {
-            AtackAreaInfo = operatorInfo.StaticOperatorInfo.AtackAreaInfoList[1];
+            AttackAreaInfo = operatorInfo.StaticOperatorInfo.AttackAreaInfoList[1];
         }
         Elite = elite;
         Level = level;
@@ -41,7 +41,7 @@ public class Operator
     public void InitByGameUIManager(OperatorCardComponent operatorInTeamComponent, HashSet<string> attackAreaIndexes)
     {
         OperatorCardComponent = operatorInTeamComponent;
-        AttackAreaIndexs = attackAreaIndexes;
+        AttackAreaIndexes = attackAreaIndexes;
     }
 
     /// <summary>

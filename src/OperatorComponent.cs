@@ -22,11 +22,11 @@ public class OperatorComponent : MonoBehaviour
     public void SelectToward(Toward toward)
     {
         Operator.Toward = toward;
-        m_OperatorManager.OnOperatorSelectToward(Operator.Index, toward, Operator.AtackAreaInfo);
+        m_OperatorManager.OnOperatorSelectToward(Operator.Index, toward, Operator.AttackAreaInfo);
     }
     public void CancelSelectToward(Toward toward)
     {
-        m_OperatorManager.OnOperatorCancelSelectToward(Operator.Index, toward, Operator.AtackAreaInfo);
+        m_OperatorManager.OnOperatorCancelSelectToward(Operator.Index, toward, Operator.AttackAreaInfo);
     }
 
     protected void TurnEnemyLineOn()
@@ -167,7 +167,7 @@ public class OperatorComponent : MonoBehaviour
             {
                 healer.AddOperatorNeedHeal(this);
             }
-            m_OperatorManager.UpdateInfoWhenDamege(Operator.Index, prevCost, false);
+            m_OperatorManager.UpdateInfoWhenDamage(Operator.Index, prevCost, false);
             return prevCost;
         }
         else
@@ -177,9 +177,9 @@ public class OperatorComponent : MonoBehaviour
             if (!m_IsDead)
             {
                 m_IsDead = true;
-                m_OperatorManager.OperaotrOut(this);
+                m_OperatorManager.OperatorOut(this);
                 m_OperatorManager.AddReward(Global.REWARD_OPERATOR_DIE);
-                m_OperatorManager.UpdateInfoWhenDamege(Operator.Index, prevCost, true);
+                m_OperatorManager.UpdateInfoWhenDamage(Operator.Index, prevCost, true);
             }
             return -1;
         }

@@ -28,7 +28,7 @@ public struct StaticOperatorInfo
     public bool IsHealer; //是否为治疗
     public bool IsMagicAttack; //是否为魔法攻击
     public AttributesInfo AttributesInfo;
-    public List<AttackAreaInfo> AtackAreaInfoList;  //攻击范围list
+    public List<AttackAreaInfo> AttackAreaInfoList;  //攻击范围list
     public StaticOperatorInfo(string operatorCode, string prefabName, OperatorRank rank, float intervalAtk, int cost, int redeployTime, int block, AttributesInfo attributesInfo, List<AttackAreaInfo> atkAreaList, int operatorType, bool isHealer, bool isMagicAttack)
     {
         OperatorCode = operatorCode;
@@ -39,7 +39,7 @@ public struct StaticOperatorInfo
         RedeployTime = redeployTime;
         NumCanBlock = block;
         AttributesInfo = attributesInfo;
-        AtackAreaInfoList = atkAreaList;
+        AttackAreaInfoList = atkAreaList;
         OperatorType = (OperatorType)operatorType;
         IsHealer = isHealer;
         IsMagicAttack = isMagicAttack;

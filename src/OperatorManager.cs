@@ -130,7 +130,7 @@ public class OperatorManager : MonoBehaviour
     /// <param name="blockIndex">干员方块</param>
     /// <param name="damage">受到的伤害</param>
     /// <param name="isDead">是否死亡</param>
-    public void UpdateInfoWhenDamege(string blockIndex, float damage, Boolean isDead)
+    public void UpdateInfoWhenDamage(string blockIndex, float damage, Boolean isDead)
     {
         (int x, int y) = m_MapManager.Map.GetRowCol(blockIndex);
 
@@ -204,9 +204,9 @@ public class OperatorManager : MonoBehaviour
     /// <summary>
     /// 设置UI干员技能滑条颜色
     /// </summary>
-    public void SetSKillBarColor(string operatorCode, Color color)
+    public void SetSkillBarColor(string operatorCode, Color color)
     {
-        m_GameUIManager.SetSKillBarColor(operatorCode, color);
+        m_GameUIManager.SetSkillBarColor(operatorCode, color);
     }
 
 
@@ -314,7 +314,7 @@ public class OperatorManager : MonoBehaviour
         // before the first has left.
         m_OperatorComponentDict.Add(OPERATOR.Index, operatorComponent);
         DroppedOperatorList.Add(operatorComponent);
-        // Stores the operator's list position; OperaotrOut moves it down when an earlier operator
+        // Stores the operator's list position; OperatorOut moves it down when an earlier operator
         // leaves the list.
         operatorComponent.DroppedOperatorListIndex = DroppedOperatorList.Count - 1;
         DroppedOperatorCardIndexList.Add(OPERATOR.OperatorCardIndex);
@@ -329,11 +329,11 @@ public class OperatorManager : MonoBehaviour
 
         if (operatorComponent.Operator.OperatorInfo.StaticOperatorInfo.IsHealer)
         {
-            m_AttackManager.AddUnderHeal(OPERATOR.AttackAreaIndexs, operatorComponent.GetComponent<IHeal>());
+            m_AttackManager.AddUnderHeal(OPERATOR.AttackAreaIndexes, operatorComponent.GetComponent<IHeal>());
         }
         else
         {
-            m_AttackManager.AddUnderAttack(OPERATOR.AttackAreaIndexs, operatorComponent.GetComponent<IAttack>(), OPERATOR.OperatorInfo.StaticOperatorInfo.OperatorType);
+            m_AttackManager.AddUnderAttack(OPERATOR.AttackAreaIndexes, operatorComponent.GetComponent<IAttack>(), OPERATOR.OperatorInfo.StaticOperatorInfo.OperatorType);
         }
 
         // The heal checks run after the attack or heal areas are registered, so the new operator's
@@ -376,7 +376,7 @@ public class OperatorManager : MonoBehaviour
     public void RetreatOperatorPipeline(int operatorListIndex)
     {
         OperatorComponent operatorComponent = DroppedOperatorList[operatorListIndex];
-        OperaotrOut(operatorComponent);
+        OperatorOut(operatorComponent);
         operatorComponent.CancelAliveReward();
         // Retreating within 3 seconds of being alive gives the short-time penalty instead of the
         // normal action reward.
@@ -398,7 +398,7 @@ public class OperatorManager : MonoBehaviour
     {
         string blockIndex = m_MapManager.Map.GetBlockIndex(row, col);
         OperatorComponent operatorComponent = m_OperatorComponentDict[blockIndex];
-        OperaotrOut(operatorComponent);
+        OperatorOut(operatorComponent);
         operatorComponent.CancelAliveReward();
         if (operatorComponent.ALiveTime < 3f)
         {
@@ -425,7 +425,7 @@ public class OperatorManager : MonoBehaviour
         operatorComponent.GetComponent<IManualActivateSkill>().OnSkillIconClick();
     }
 
-    public void OperaotrOut(OperatorComponent operatorComponent)
+    public void OperatorOut(OperatorComponent operatorComponent)
     {
         // The map, the component, the UI and the enemies are notified first; the operator's own
         // bookkeeping is undone after that.
@@ -448,11 +448,11 @@ public class OperatorManager : MonoBehaviour
 
         if (_operator.OperatorInfo.StaticOperatorInfo.IsHealer)
         {
-            m_AttackManager.RemoveUnderHeal(_operator.AttackAreaIndexs, operatorComponent.GetComponent<IHeal>());
+            m_AttackManager.RemoveUnderHeal(_operator.AttackAreaIndexes, operatorComponent.GetComponent<IHeal>());
         }
         else
         {
-            m_AttackManager.RemoveUnderAttack(_operator.AttackAreaIndexs, operatorComponent.GetComponent<IAttack>(), _operator.OperatorInfo.StaticOperatorInfo.OperatorType);
+            m_AttackManager.RemoveUnderAttack(_operator.AttackAreaIndexes, operatorComponent.GetComponent<IAttack>(), _operator.OperatorInfo.StaticOperatorInfo.OperatorType);
         }
 
         UnderHealCheck();
@@ -522,7 +522,7 @@ public class OperatorManager : MonoBehaviour
     {
         // Only enemies that can be blocked, meeting a ground operator on this block, run the
         // operator's IBlock check; everything else gets null.
-        if (enemyComponent.IBlockableEnmey != null && m_LowOperatorBlockIndexSet.Contains(index))
+        if (enemyComponent.IBlockableEnemy != null && m_LowOperatorBlockIndexSet.Contains(index))
         {
             return m_OperatorComponentDict[index].GetComponent<IBlock>().BlockCheck(enemyComponent);
         }
@@ -548,12 +548,12 @@ public class OperatorManager : MonoBehaviour
 
     public void OnResetGame()
     {
-        // A copy is made because OperaotrOut removes items from DroppedOperatorList while the loop
+        // A copy is made because OperatorOut removes items from DroppedOperatorList while the loop
         // runs.
         List<OperatorComponent> operatorComponents = new List<OperatorComponent>(DroppedOperatorList);
         foreach (OperatorComponent operatorComponent in operatorComponents)
         {
-            OperaotrOut(operatorComponent);
+            OperatorOut(operatorComponent);
         }
         CanActivateSkillOperatorIndexList.Clear();
     }

@@ -7,7 +7,7 @@ public class OperatorOptionComponent : MonoBehaviour
     public Image CancelImage;
     private GameUIManager m_GameUIManager;
     private OperatorManager m_OperatorManager;
-    private OperatorComponent m_OperaotrComponent;
+    private OperatorComponent m_OperatorComponent;
     // Start is called before the first frame update
     void Start()
     {
@@ -21,7 +21,7 @@ public class OperatorOptionComponent : MonoBehaviour
     {
         m_GameUIManager = gameUIManager;
         m_OperatorManager = operatorManager;
-        m_OperaotrComponent = operatorComponent;
+        m_OperatorComponent = operatorComponent;
     }
     //废弃干员
     public void OnPointerEnterEscape()
@@ -35,7 +35,7 @@ public class OperatorOptionComponent : MonoBehaviour
     public void OnPointerClickEscape()
     {
         // Retreating removes the unit through the manager, then closes this option panel.
-        m_OperatorManager.OperaotrOut(m_OperaotrComponent);
+        m_OperatorManager.OperatorOut(m_OperatorComponent);
         Destroy(this.gameObject);
 
     }

@@ -192,9 +192,9 @@ public class PlainAgentSensor : ISensor
                     for (int i = 0; i < NUM_MANUAL_ACTIVATE_SKILL_STATES; i++)
                         writer[disCh++] = i == opsAppSkillState ? 1f : 0f;
                     
-                    int nextWavCounts = this.m_WaveManager.NextWaveEnemyCounts.GetValue(row, col);
+                    int nextWaveCounts = this.m_WaveManager.NextWaveEnemyCounts.GetValue(row, col);
                     for (int i = 0; i < NUM_NEXT_WAVE_ENEMY_COUNTS; i++)
-                        writer[disCh++] = i == nextWavCounts ? 1f : 0f;
+                        writer[disCh++] = i == nextWaveCounts ? 1f : 0f;
                 }
             }
         }
@@ -297,10 +297,10 @@ public class PlainAgentSensor : ISensor
                         disCh++;
                     }
                     
-                    int nextWavCounts = this.m_WaveManager.NextWaveEnemyCounts.GetValue(row, col);
+                    int nextWaveCounts = this.m_WaveManager.NextWaveEnemyCounts.GetValue(row, col);
                     for (int i = 0; i < NUM_NEXT_WAVE_ENEMY_COUNTS; i++)
                     {
-                        writer[row, col, disCol++] = i == nextWavCounts ? 1f : 0f;
+                        writer[row, col, disCol++] = i == nextWaveCounts ? 1f : 0f;
                         disCh++;
                     }
                 }

@@ -6,7 +6,7 @@ using UnityEngine;
 /// Ground ranged enemy that shoots the nearest dropped operator within range, or its blocker when
 /// it is blocked.
 /// </summary>
-public class RangedFloorEnemy : EnemyComponent, IBlockableEnmey, IRangedEnemy
+public class RangedFloorEnemy : EnemyComponent, IBlockableEnemy, IRangedEnemy
 {
     private bool m_IsBlocked;
     private OperatorComponent m_BlockingOperator;

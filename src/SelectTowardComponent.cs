@@ -69,7 +69,7 @@ public class SelectTowardComponent : MonoBehaviour
         Operator droppedOperator = m_GameUIManager.DropOperator(m_OperatorComponent, m_Index);
         m_OperatorManager.DropOperator(m_OperatorComponent);
         m_MapManager.DropOperator(m_Index);
-        m_MapManager.Map.SetBlocksColor(droppedOperator.AttackAreaIndexs, Global.COLOR_BLOCK_EMPTY);
+        m_MapManager.Map.SetBlocksColor(droppedOperator.AttackAreaIndexes, Global.COLOR_BLOCK_EMPTY);
         m_GameUIManager.TurnDroppedOperatorUiOn();
         // When the dropped count reaches the map's cap, the drop UI is turned off again right
         // after being turned on.

@@ -20,10 +20,10 @@ public struct WaveInfo
         get => $"code:{EnemyCode}, start:{WaveStartTime}";
     }
 
-    public WaveInfo(string enemyCode, int enmeyNum, float intervalTime, float waveStartTime, int lastWaveInStage, string stringRoute)
+    public WaveInfo(string enemyCode, int enemyNum, float intervalTime, float waveStartTime, int lastWaveInStage, string stringRoute)
     {
         EnemyCode = enemyCode;
-        EnemyNum = enmeyNum;
+        EnemyNum = enemyNum;
         IntervalTime = intervalTime;
         WaveStartTime = waveStartTime;
         LastWaveInStage = lastWaveInStage;
@@ -56,10 +56,10 @@ public struct WaveInfo
     /// <summary>
     /// List form of the route, with no stay times: every stay is zero.
     /// </summary>
-    public WaveInfo(string enemyCode, int enmeyNum, float intervalTime, float waveStartTime, int lastWaveInStage, List<string> routeBlocks)
+    public WaveInfo(string enemyCode, int enemyNum, float intervalTime, float waveStartTime, int lastWaveInStage, List<string> routeBlocks)
     {
         EnemyCode = enemyCode;
-        EnemyNum = enmeyNum;
+        EnemyNum = enemyNum;
         IntervalTime = intervalTime;
         WaveStartTime = waveStartTime;
         LastWaveInStage = lastWaveInStage;

@@ -28,7 +28,7 @@ public class WaveManager : MonoBehaviour
     /// 0→1, 1→1, 2→2. Needs a nonempty WaveInfoList. Equal start times that are not adjacent go
     /// into separate grids.
     /// </summary>
-    private void initOberservationInfoList()
+    private void initObservationInfoList()
     {
         Map map = m_MapManager.Map;
 
@@ -112,7 +112,7 @@ public class WaveManager : MonoBehaviour
         m_NumEnemies = numEnemies;
         m_GameUIManager.InitEnemiesCounter(numEnemies);
 
-        initOberservationInfoList();
+        initObservationInfoList();
         NextWaveEnemyCounts = m_NextWaveEnemyCountList[0];
 
         return waveInfoList.Count;
@@ -386,7 +386,7 @@ public class WaveManager : MonoBehaviour
         // map are built again for the list as it stands, showing the group of wave index.
         m_NextWaveEnemyCountList.Clear();
         m_NextWaveEnemyCountListIndexDict.Clear();
-        initOberservationInfoList();
+        initObservationInfoList();
         NextWaveEnemyCounts = m_NextWaveEnemyCountList[m_NextWaveEnemyCountListIndexDict[index] - 1];
         int i = index; // i 和 waveInfoIndex
         bool flagEnd = false;
@@ -395,7 +395,7 @@ public class WaveManager : MonoBehaviour
             if (WaveInfoList[i].LastWaveInStage == 1 || i == WaveInfoList.Count - 1) // last one
             {
                 flagEnd = true;
-                m_LastEnmeiesInStage = WaveInfoList[i].EnemyNum;
+                m_LastEnemiesInStage = WaveInfoList[i].EnemyNum;
                 m_NextWaveStartIndex = i + 1;
             }
             // Copied into loop-local variables so each scheduled callback keeps its own wave
@@ -475,8 +475,8 @@ public class WaveManager : MonoBehaviour
     /// </summary>
     public void OnLastEnemyInWaveDeath()
     {
-        m_LastEnmeiesInStage--;
-        if (m_LastEnmeiesInStage == 0)
+        m_LastEnemiesInStage--;
+        if (m_LastEnemiesInStage == 0)
         {
             // 先检查是否敌人全死了
             if (m_EnemyManager.IsAllEnemiesDead())
@@ -497,14 +497,14 @@ public class WaveManager : MonoBehaviour
             {
                 // The counter restarts from EnemyManager's figure, and this check repeats when it
                 // reaches zero again.
-                m_LastEnmeiesInStage = m_EnemyManager.SetRemainingEnemies();
+                m_LastEnemiesInStage = m_EnemyManager.SetRemainingEnemies();
             }
         }
     }
 
     private int m_NumEnemies;
     private int m_NextWaveStartIndex;
-    private int m_LastEnmeiesInStage;
+    private int m_LastEnemiesInStage;
     public List<WaveInfo> WaveInfoList;
 
 

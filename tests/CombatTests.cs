@@ -199,8 +199,8 @@ public class CombatTests
         var enemies = scene.GameManager.EnemyManager.EnemyInGameList;
         // Cardigan blocks two soldiers on D4; they hit back, and the drone flies past on row B.
         Assert.Equal(2, cardigan.BlockingEnemyList.Count);
-        Assert.All(cardigan.BlockingEnemyList, e => Assert.True(e is MeleeFloorEnemy && e.IBlockableEnmey.IsBlocked && e.CurrentIndex == "D4"));
-        Assert.Contains(enemies, e => e is DroneEnmey && e.IBlockableEnmey == null);
+        Assert.All(cardigan.BlockingEnemyList, e => Assert.True(e is MeleeFloorEnemy && e.IBlockableEnemy.IsBlocked && e.CurrentIndex == "D4"));
+        Assert.Contains(enemies, e => e is DroneEnemy && e.IBlockableEnemy == null);
         Assert.True(cardigan.Operator.GetCurrentHp() < cardigan.Operator.GetMaxHp());
         // The counter counts the killed enemies and those that reached the end.
         int kills = log.Split('\n').Count(line => line.Trim() == "MyLog-Episode-0-5");
@@ -226,7 +226,7 @@ public class CombatTests
         Assert.Empty(operators(scene).DroppedOperatorList);
         Assert.False(block(scene, "D4").HaveOperator);
         Assert.True(ui(scene).OperatorCardComponentList[VANILLA].IsCDing);
-        Assert.All(blocked, e => Assert.False(e.IBlockableEnmey.IsBlocked));
+        Assert.All(blocked, e => Assert.False(e.IBlockableEnemy.IsBlocked));
         EngineLoop.Run(2);
         Assert.All(blocked, e => Assert.NotEqual("D4", e.CurrentIndex));
         Assert.Empty(EngineLoop.Exceptions);
@@ -260,7 +260,7 @@ public class CombatTests
         // The drone comes along row B, into the device's reach.
         EngineLoop.Run(10, () => map.BlockIndexToEnemyComponentListMap["B4"].Count > 0);
         var struck = new[] { "B3", "B4", "B5" }.SelectMany(i => map.BlockIndexToEnemyComponentListMap[i]).ToList();
-        Assert.Contains(struck, e => e is DroneEnmey);
+        Assert.Contains(struck, e => e is DroneEnemy);
         device.OnPointerClick();
         EngineLoop.Step();
         var option = uiObject<BlockOptionComponent>(scene, "BlockOption_UI");
@@ -404,7 +404,7 @@ public class CombatTests
         var cardigan = place(scene, CARDIGAN, "D4", Toward.Right);
         var soldier = spawn(scene, "01", "D1-D8");
         var archer = spawn(scene, "B1", "D1-D8");
-        EngineLoop.Run(10, () => soldier.IBlockableEnmey.IsBlocked && archer.IBlockableEnmey.IsBlocked);
+        EngineLoop.Run(10, () => soldier.IBlockableEnemy.IsBlocked && archer.IBlockableEnemy.IsBlocked);
         // What every drop and retreat does: the blocked enemies are checked again.
         scene.GameManager.EnemyManager.BlockCheck();
         // Soldier hits take 9 HP of Cardigan, archer hits 7.5.
@@ -429,7 +429,7 @@ public class CombatTests
         var kroos = place(scene, KROOS, "C2", Toward.Up);
         var archer2 = (RangedFloorEnemy)spawn(scene, "B1", "D1-D8");
         EngineLoop.Run(10, () => archer2.IsAttacking && archer2.TargetOperatorComponent == kroos);
-        operators(scene).OperaotrOut(kroos);
+        operators(scene).OperatorOut(kroos);
         EngineLoop.Run(0.5f);
         Assert.Equal(kroos.Operator.GetMaxHp(), kroos.Operator.GetCurrentHp());
         Assert.Empty(EngineLoop.Exceptions);

@@ -83,7 +83,7 @@ namespace OperatorComponents
             else if (m_IsSkillActivating && m_TimeSpend > m_SkillDuration)
             {
                 m_IsSkillActivating = false;
-                m_OperatorManager.SetSKillBarColor(Operator.OperatorInfo.StaticOperatorInfo.OperatorCode, Global.COLOR_SKILL_BAR_GREEN);
+                m_OperatorManager.SetSkillBarColor(Operator.OperatorInfo.StaticOperatorInfo.OperatorCode, Global.COLOR_SKILL_BAR_GREEN);
                 m_TimeSpend = 0;
                 DeactivateSkill();
                 m_OperatorManager.UpdateSkillState(Operator.Index, ManualActivateSkillState.CoolingDown);
@@ -112,7 +112,7 @@ namespace OperatorComponents
             if (m_IsSkillIconEnabled)
             {
                 m_IsSkillActivating = true;
-                m_OperatorManager.SetSKillBarColor(Operator.OperatorInfo.StaticOperatorInfo.OperatorCode, Global.COLOR_SKILL_BAR_ORANGE);
+                m_OperatorManager.SetSkillBarColor(Operator.OperatorInfo.StaticOperatorInfo.OperatorCode, Global.COLOR_SKILL_BAR_ORANGE);
                 m_TimeSpend = 0;
                 ActivateSkill();
                 DisableSkillIcon();

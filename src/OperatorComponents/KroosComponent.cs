@@ -8,7 +8,7 @@ namespace OperatorComponents
     /// <para></para>
     /// <para>继承于远程，触发式，攻击获得费用</para>
     /// </summary>
-    public class KroosComponent : RangedAttacker, IAutoActivateSKill, IOneShotSkill, IAttackGainSkillPoint
+    public class KroosComponent : RangedAttacker, IAutoActivateSkill, IOneShotSkill, IAttackGainSkillPoint
     {
         /// <summary>
         /// Counts attacks. Each call to OnAttack adds one point.

@@ -96,7 +96,7 @@ namespace OperatorComponents
             else if (m_IsSkillActivating && m_TimeSpend > m_SkillDuration)
             {
                 m_IsSkillActivating = false;
-                m_OperatorManager.SetSKillBarColor(Operator.OperatorInfo.StaticOperatorInfo.OperatorCode, Global.COLOR_SKILL_BAR_GREEN);
+                m_OperatorManager.SetSkillBarColor(Operator.OperatorInfo.StaticOperatorInfo.OperatorCode, Global.COLOR_SKILL_BAR_GREEN);
                 m_TimeSpend = 0.0f;
                 DeactivateSkill();
                 m_OperatorManager.UpdateSkillState(Operator.Index, ManualActivateSkillState.CoolingDown);
@@ -119,7 +119,7 @@ namespace OperatorComponents
             if (m_IsSkillIconEnabled)
             {
                 m_IsSkillActivating = true;
-                m_OperatorManager.SetSKillBarColor(Operator.OperatorInfo.StaticOperatorInfo.OperatorCode, Global.COLOR_SKILL_BAR_ORANGE);
+                m_OperatorManager.SetSkillBarColor(Operator.OperatorInfo.StaticOperatorInfo.OperatorCode, Global.COLOR_SKILL_BAR_ORANGE);
                 // Reset before activating so the duration is timed from the click.
                 m_TimeSpend = 0.0f;
                 ActivateSkill();

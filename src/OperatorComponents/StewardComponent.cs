@@ -5,7 +5,7 @@ namespace OperatorComponents
     /// <summary>
     /// Ranged unit whose skill charges by one point per attack and fires automatically on a hit.
     /// </summary>
-    public class StewardComponent : RangedAttacker, IAutoActivateSKill, IOneShotSkill, IAttackGainSkillPoint
+    public class StewardComponent : RangedAttacker, IAutoActivateSkill, IOneShotSkill, IAttackGainSkillPoint
     {
         public float SkillCost { get { return m_SkillCost; } set { m_SkillCost = value; } }
         public float CurrentSkillPoint { get { return m_CurrentSkillPoint; } set { m_CurrentSkillPoint = value; } }

@@ -140,7 +140,7 @@ namespace Utils
             return resNodes;
         }
 
-        private void nodeFliter(List<AStarNode> surroundNodes, List<AStarNode> closeList)
+        private void nodeFilter(List<AStarNode> surroundNodes, List<AStarNode> closeList)
         {
             foreach (AStarNode node in closeList)
             {
@@ -206,7 +206,7 @@ namespace Utils
                 openList.Remove(min);
                 closeList.Add(min);
                 var surNodes = getSurroundNodes(min, isDrone);
-                nodeFliter(surNodes, closeList);
+                nodeFilter(surNodes, closeList);
                 foreach (AStarNode node in surNodes)
                 {
                     if (openList.Contains(node))

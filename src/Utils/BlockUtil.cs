@@ -102,7 +102,7 @@ namespace Utils
             else if (dcol == -1 && drow == 1) { return Direction.UpLeft; }
             else if (dcol == 1 && drow == 1) { return Direction.UpRight; }
             else if (dcol == -1 && drow == -1) { return Direction.DownLeft; }
-            else if (dcol == 1 && drow == -1) { return Direction.DonwRight; }
+            else if (dcol == 1 && drow == -1) { return Direction.DownRight; }
 
             return Direction.Error;
         }

@@ -13,7 +13,7 @@ namespace Utils
         UpLeft,
         UpRight,
         DownLeft,
-        DonwRight,
+        DownRight,
         Error
     }
 

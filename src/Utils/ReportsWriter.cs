@@ -51,7 +51,7 @@ namespace Utils
         public static void WriteReport(string[] header, List<SolverRecord> solverReport, string fileName)
         {
             verifyDirectory();
-            verifyFlie(header, fileName);
+            verifyFile(header, fileName);
             string filePath = getFilePath(fileName);
             using (StreamWriter sw = File.AppendText(filePath))
             {
@@ -68,7 +68,7 @@ namespace Utils
         public static void AppendRecord(string[] header, int episode, SolverRecord solverRecord, string fileName)
         {
             verifyDirectory();
-            verifyFlie(header, fileName);
+            verifyFile(header, fileName);
             string filePath = getFilePath(fileName);
             using (StreamWriter sw = File.AppendText(filePath))
             {
@@ -87,7 +87,7 @@ namespace Utils
             }
         }
 
-        private static void verifyFlie(string[] header, string fileName)
+        private static void verifyFile(string[] header, string fileName)
         {
             if (!File.Exists(getFilePath(fileName)))
             {

@@ -4,7 +4,7 @@ using UnityEngine;
 /// Marker component: EnemyComponent.Start sets IsDrone when this component is present, which sends
 /// cell counts to the air grid.
 /// </summary>
-public class DroneEnmey : EnemyComponent
+public class DroneEnemy : EnemyComponent
 {
     
 }
