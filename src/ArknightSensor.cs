@@ -57,7 +57,7 @@ public class ArknightSensor : ISensor
         m_ObservationType = obsType;
         m_Name = name;
         // Initialize m_Shape
-        var tempSum = 0;
+        var numChannels = 0;
         var sparseSum = 0;
         var sparseMapping = new List<int>();
 
@@ -67,24 +67,24 @@ public class ArknightSensor : ISensor
         {
             sparseSum += 3 * ((numChannelList[i] + 2) / 3);
             sparseMapping.Add(sparseSum);
-            tempSum += numChannelList[i];
+            numChannels += numChannelList[i];
         }
 
         var finalChannel = numChannelList[numChannelList.Count - 1];
         m_SparseChannelMapping = new int[sparseSum + finalChannel];
-        // tempSum counts only real channels, so the observation shape excludes the padding.
-        tempSum += finalChannel;
+        // numChannels counts only real channels, so the observation shape excludes the padding.
+        numChannels += finalChannel;
 
         if (obsType == ArknightObservationType.Vector)
         {
-            m_Shape = new int[] { MAX_MAP_HEIGHT * MAX_MAP_WIDTH * tempSum };
+            m_Shape = new int[] { MAX_MAP_HEIGHT * MAX_MAP_WIDTH * numChannels };
         }
         else
         {
-            m_Shape = new int[] { MAX_MAP_HEIGHT, MAX_MAP_WIDTH, tempSum };
+            m_Shape = new int[] { MAX_MAP_HEIGHT, MAX_MAP_WIDTH, numChannels };
         }
 
-        var num = 0;
+        var channelIndex = 0;
         for (var i = 0; i < (numChannelList.Count - 1); i++)
         {
             // Real channels are numbered one after another. Padding slots get -1 so ML-Agents
@@ -93,8 +93,8 @@ public class ArknightSensor : ISensor
 
             for (var j = 0; j < numChannelList[i]; j++)
             {
-                m_SparseChannelMapping[prevChannel + j] = num;
-                num++;
+                m_SparseChannelMapping[prevChannel + j] = channelIndex;
+                channelIndex++;
             }
 
             for (var j = prevChannel + numChannelList[i]; j < sparseMapping[i]; j++)
@@ -106,18 +106,18 @@ public class ArknightSensor : ISensor
         // The last group is not padded, so the mapping ends right after its channels.
         for (var i = 0; i < finalChannel; i++)
         {
-            m_SparseChannelMapping[sparseMapping[sparseMapping.Count - 1] + i] = num;
-            num++;
+            m_SparseChannelMapping[sparseMapping[sparseMapping.Count - 1] + i] = channelIndex;
+            channelIndex++;
         }
 
         // Initialize m_ObservationSpec
         if (obsType == ArknightObservationType.Vector)
         {
-            m_ObservationSpec = ObservationSpec.Vector(MAX_MAP_HEIGHT * MAX_MAP_WIDTH * tempSum);
+            m_ObservationSpec = ObservationSpec.Vector(MAX_MAP_HEIGHT * MAX_MAP_WIDTH * numChannels);
         }
         else
         {
-            m_ObservationSpec = ObservationSpec.Visual(MAX_MAP_HEIGHT, MAX_MAP_WIDTH, tempSum);
+            m_ObservationSpec = ObservationSpec.Visual(MAX_MAP_HEIGHT, MAX_MAP_WIDTH, numChannels);
         }
         
     }
@@ -139,7 +139,7 @@ public class ArknightSensor : ISensor
     /// </summary>
     public int Write(ObservationWriter writer)
     {
-        int num = 0;
+        int numWritten = 0;
         if (m_ObservationType == ArknightObservationType.Vector)
         {
             for (int row = 0; row < MAX_MAP_HEIGHT; row++)
@@ -151,44 +151,44 @@ public class ArknightSensor : ISensor
                     int blockType = m_Map.BlockTypes.GetValue(row, col);
                     for (int i = 0; i < NUM_BLOCK_TYPES; i++)
                     {
-                        writer[num++] = i == blockType ? 1.0f : 0.0f;
+                        writer[numWritten++] = i == blockType ? 1.0f : 0.0f;
                     }
 
                     /******************** ENEMY COUNTS ********************/
                     int airEnemyCount = m_Map.AirEnemyCounts.GetValue(row, col);
                     for (int i = 0; i < NUM_AIR_ENEMY_COUNTS; i++)
                     {
-                        writer[num++] = i == airEnemyCount ? 1.0f : 0.0f;
+                        writer[numWritten++] = i == airEnemyCount ? 1.0f : 0.0f;
                     }
 
                     int floorEnemyCount = m_Map.FloorEnemyCounts.GetValue(row, col);
                     for (int i = 0; i < NUM_FLOOR_ENEMY_COUNTS; i++)
                     {
-                        writer[num++] = i == floorEnemyCount ? 1.0f : 0.0f;
+                        writer[numWritten++] = i == floorEnemyCount ? 1.0f : 0.0f;
                     }
                     int rangedEnemyCount = m_Map.RangedEnemyCounts.GetValue(row, col);
                     for (int i = 0; i < NUM_RANGED_ENEMY_COUNTS; i++)
                     {
-                        writer[num++] = i == rangedEnemyCount ? 1.0f : 0.0f;
+                        writer[numWritten++] = i == rangedEnemyCount ? 1.0f : 0.0f;
                     }
                     int meleeEnemyCount = m_Map.MeleeEnemyCounts.GetValue(row, col);
                     for (int i = 0; i < NUM_MELEE_ENEMY_COUNTS; i++)
                     {
-                        writer[num++] = i == meleeEnemyCount ? 1.0f : 0.0f;
+                        writer[numWritten++] = i == meleeEnemyCount ? 1.0f : 0.0f;
                     }
 
                     int noAttackEnemyCount = m_Map.NoAttackEnemyCounts.GetValue(row, col);
                     for (int i = 0; i < NUM_NO_ATTACK_ENEMY_COUNTS; i++)
                     {
-                        writer[num++] = i == noAttackEnemyCount ? 1.0f : 0.0f;
+                        writer[numWritten++] = i == noAttackEnemyCount ? 1.0f : 0.0f;
                     }
 
                     /******************** ENEMY STATS ********************/
-                    writer[num++] = m_Map.EnemyPhysicalDps.GetNormalizedValue(row, col);
-                    writer[num++] = m_Map.EnemyMagicDps.GetNormalizedValue(row, col);
-                    writer[num++] = m_Map.EnemyDef.GetNormalizedValue(row, col);
-                    writer[num++] = m_Map.EnemyMagicDef.GetNormalizedValue(row, col);
-                    writer[num++] = m_Map.EnemyHp.GetNormalizedValue(row, col);
+                    writer[numWritten++] = m_Map.EnemyPhysicalDps.GetNormalizedValue(row, col);
+                    writer[numWritten++] = m_Map.EnemyMagicDps.GetNormalizedValue(row, col);
+                    writer[numWritten++] = m_Map.EnemyDef.GetNormalizedValue(row, col);
+                    writer[numWritten++] = m_Map.EnemyMagicDef.GetNormalizedValue(row, col);
+                    writer[numWritten++] = m_Map.EnemyHp.GetNormalizedValue(row, col);
 
                     /******************** WHICH ENEMY IS ATTACKING OPERATOR?!? ********************/
                     for (int i = 0; i < NUM_OPERATOR; i++)
@@ -196,28 +196,28 @@ public class ArknightSensor : ISensor
                         int info = m_AttackManager.UnderAttackObservationInfoList[i].GetValue(row, col);
                         for (int j = 0; j < NUM_UNDER_OPERATOR_ATTACK; j++)
                         {
-                            writer[num++] = j == info ? 1.0f : 0.0f;
+                            writer[numWritten++] = j == info ? 1.0f : 0.0f;
                         }
                     }
 
                     /******************** ENEMY ATTACK OBSERVATION ********************/
-                    writer[num++] = m_AttackManager.MeleePhysicalDps.GetNormalizedValue(row, col);
-                    writer[num++] = m_AttackManager.RangedPhysicalDps.GetNormalizedValue(row, col);
-                    writer[num++] = m_AttackManager.RangedMagicDps.GetNormalizedValue(row, col);
-                    writer[num++] = m_AttackManager.Hps.GetNormalizedValue(row, col);
+                    writer[numWritten++] = m_AttackManager.MeleePhysicalDps.GetNormalizedValue(row, col);
+                    writer[numWritten++] = m_AttackManager.RangedPhysicalDps.GetNormalizedValue(row, col);
+                    writer[numWritten++] = m_AttackManager.RangedMagicDps.GetNormalizedValue(row, col);
+                    writer[numWritten++] = m_AttackManager.Hps.GetNormalizedValue(row, col);
 
                     /******************** OPERATOR OBSERVATIONS ********************/
                     /******************** OPERATOR COUNTS ********************/
                     int blockCount = m_OperatorManager.BlockCounts.GetValue(row, col);
                     for (int i = 0; i < NUM_BLOCK_COUNTS; i++)
                     {
-                        writer[num++] = i == blockCount ? 1.0f : 0.0f;
+                        writer[numWritten++] = i == blockCount ? 1.0f : 0.0f;
                     }
 
                     /******************** OPERATOR STATS ********************/
-                    writer[num++] = m_OperatorManager.OperatorHp.GetNormalizedValue(row, col);
-                    writer[num++] = m_OperatorManager.OperatorDef.GetNormalizedValue(row, col);
-                    writer[num++] = m_OperatorManager.OperatorMagicDef.GetNormalizedValue(row, col);
+                    writer[numWritten++] = m_OperatorManager.OperatorHp.GetNormalizedValue(row, col);
+                    writer[numWritten++] = m_OperatorManager.OperatorDef.GetNormalizedValue(row, col);
+                    writer[numWritten++] = m_OperatorManager.OperatorMagicDef.GetNormalizedValue(row, col);
                     
 
 
@@ -226,14 +226,14 @@ public class ArknightSensor : ISensor
                     int manualActivateSkill = m_OperatorManager.ManualActivateSkillStates.GetValue(row, col);
                     for (int i = 0; i < NUM_MANUAL_ACTIVATE_SKILL_STATES; i++)
                     {
-                        writer[num++] = i == manualActivateSkill ? 1.0f : 0.0f;
+                        writer[numWritten++] = i == manualActivateSkill ? 1.0f : 0.0f;
                     }
 
                     /******************** NEXT WAVE ENEMY COUNTS ********************/
                     int nextWaveEnemyCounts = m_WaveManager.NextWaveEnemyCounts.GetValue(row, col);
                     for (int i = 0; i < NUM_NEXT_WAVE_ENEMY_COUNTS; i++)
                     {
-                        writer[num++] = i == nextWaveEnemyCounts ? 1.0f : 0.0f;
+                        writer[numWritten++] = i == nextWaveEnemyCounts ? 1.0f : 0.0f;
                     }
                 }
             }
@@ -245,7 +245,7 @@ public class ArknightSensor : ISensor
                 for (int col = 0; col < MAX_MAP_WIDTH; col++)
                 {
 
-                    // channel restarts at 0 for each tile, while num keeps counting across all
+                    // channel restarts at 0 for each tile, while numWritten keeps counting across all
                     // tiles for the return value.
                     int channel = 0;
                     /******************** MAP OBSERVATION ********************/
@@ -254,7 +254,7 @@ public class ArknightSensor : ISensor
                     for (int i = 0; i < NUM_BLOCK_TYPES; i++)
                     {
                         writer[row, col, channel++] = i == blockType ? 1.0f : 0.0f;
-                        num++;
+                        numWritten++;
                     }
 
                     /******************** ENEMY COUNTS ********************/
@@ -262,14 +262,14 @@ public class ArknightSensor : ISensor
                     for (int i = 0; i < NUM_AIR_ENEMY_COUNTS; i++)
                     {
                         writer[row, col, channel++] = i == airEnemyCount ? 1.0f : 0.0f;
-                        num++;
+                        numWritten++;
                     }
 
                     int floorEnemyCount = m_Map.FloorEnemyCounts.GetValue(row, col);
                     for (int i = 0; i < NUM_FLOOR_ENEMY_COUNTS; i++)
                     {
                         writer[row, col, channel++] = i == floorEnemyCount ? 1.0f : 0.0f;
-                        num++;
+                        numWritten++;
                     }
 
 
@@ -277,34 +277,34 @@ public class ArknightSensor : ISensor
                     for (int i = 0; i < NUM_RANGED_ENEMY_COUNTS; i++)
                     {
                         writer[row, col, channel++] = i == rangedEnemyCount ? 1.0f : 0.0f;
-                        num++;
+                        numWritten++;
                     }
 
                     int meleeEnemyCount = m_Map.MeleeEnemyCounts.GetValue(row, col);
                     for (int i = 0; i < NUM_MELEE_ENEMY_COUNTS; i++)
                     {
                         writer[row, col, channel++] = i == meleeEnemyCount ? 1.0f : 0.0f;
-                        num++;
+                        numWritten++;
                     }
 
                     int noAttackEnemyCount = m_Map.NoAttackEnemyCounts.GetValue(row, col);
                     for (int i = 0; i < NUM_NO_ATTACK_ENEMY_COUNTS; i++)
                     {
                         writer[row, col, channel++] = i == noAttackEnemyCount ? 1.0f : 0.0f;
-                        num++;
+                        numWritten++;
                     }
 
                     /******************** ENEMY STATS ********************/
                     writer[row, col, channel++] = m_Map.EnemyPhysicalDps.GetNormalizedValue(row, col);
-                    num++;
+                    numWritten++;
                     writer[row, col, channel++] = m_Map.EnemyMagicDps.GetNormalizedValue(row, col);
-                    num++;
+                    numWritten++;
                     writer[row, col, channel++] = m_Map.EnemyDef.GetNormalizedValue(row, col);
-                    num++;
+                    numWritten++;
                     writer[row, col, channel++] = m_Map.EnemyMagicDef.GetNormalizedValue(row, col);
-                    num++;
+                    numWritten++;
                     writer[row, col, channel++] = m_Map.EnemyHp.GetNormalizedValue(row, col);
-                    num++;
+                    numWritten++;
 
                     /******************** WHICH ENEMY IS ATTACKING OPERATOR?!? ********************/
                     for (int i = 0; i < NUM_OPERATOR; i++)
@@ -313,19 +313,19 @@ public class ArknightSensor : ISensor
                         for (int j = 0; j < NUM_UNDER_OPERATOR_ATTACK; j++)
                         {
                             writer[row, col, channel++] = j == info ? 1.0f : 0.0f;
-                            num++;
+                            numWritten++;
                         }
                     }
 
                     /******************** ENEMY ATTACK OBSERVATION ********************/
                     writer[row, col, channel++] = m_AttackManager.MeleePhysicalDps.GetNormalizedValue(row, col);
-                    num++;
+                    numWritten++;
                     writer[row, col, channel++] = m_AttackManager.RangedPhysicalDps.GetNormalizedValue(row, col);
-                    num++;
+                    numWritten++;
                     writer[row, col, channel++] = m_AttackManager.RangedMagicDps.GetNormalizedValue(row, col);
-                    num++;
+                    numWritten++;
                     writer[row, col, channel++] = m_AttackManager.Hps.GetNormalizedValue(row, col);
-                    num++;
+                    numWritten++;
 
                     /******************** OPERATOR OBSERVATIONS ********************/
                     /******************** OPERATOR COUNTS ********************/
@@ -333,16 +333,16 @@ public class ArknightSensor : ISensor
                     for (int i = 0; i < NUM_BLOCK_COUNTS; i++)
                     {
                         writer[row, col, channel++] = i == blockCount ? 1.0f : 0.0f;
-                        num++;
+                        numWritten++;
                     }
 
                     /******************** OPERATOR STATS ********************/
                     writer[row, col, channel++] = m_OperatorManager.OperatorHp.GetNormalizedValue(row, col);
-                    num++;
+                    numWritten++;
                     writer[row, col, channel++] = m_OperatorManager.OperatorDef.GetNormalizedValue(row, col);
-                    num++;
+                    numWritten++;
                     writer[row, col, channel++] = m_OperatorManager.OperatorMagicDef.GetNormalizedValue(row, col);
-                    num++;
+                    numWritten++;
 
                     /******************** OPERATOR SPECIAL OBS ********************/
                     /******************** MANUALLY ACTIVATE SKILL STATES ********************/
@@ -350,7 +350,7 @@ public class ArknightSensor : ISensor
                     for (int i = 0; i < NUM_MANUAL_ACTIVATE_SKILL_STATES; i++)
                     {
                         writer[row, col, channel++] = i == manualActivateSkill ? 1.0f : 0.0f;
-                        num++;
+                        numWritten++;
                     }
 
                     /******************** NEXT WAVE ENEMY COUNTS ********************/
@@ -358,12 +358,12 @@ public class ArknightSensor : ISensor
                     for (int i = 0; i < NUM_NEXT_WAVE_ENEMY_COUNTS; i++)
                     {
                         writer[row, col, channel++] = i == nextWaveEnemyCounts ? 1.0f : 0.0f;
-                        num++;
+                        numWritten++;
                     }
                 }
             }
         }
-        return num;
+        return numWritten;
     }
 
     /// <summary>
@@ -382,8 +382,8 @@ public class ArknightSensor : ISensor
 
         // (n + 2) / 3 rounds up to whole textures. For example, 8 block types need 3 PNGs, and the
         // 9th slot is the padding the channel mapping marks -1.
-        int numBlockTypes01c = (NUM_BLOCK_TYPES + 2) / 3;
-        for (int chunk = 0; chunk < numBlockTypes01c; chunk++)
+        int numBlockTypeChunks = (NUM_BLOCK_TYPES + 2) / 3;
+        for (int chunk = 0; chunk < numBlockTypeChunks; chunk++)
         {
             // The offset 3 * chunk picks which three one-hot values go into this texture.
             texture2DEncoder.OneHotEncodeToTexture(m_Map.BlockTypes.GetValue, texture2D, 3 * chunk);
@@ -391,28 +391,28 @@ public class ArknightSensor : ISensor
         }
         // The 6-way enemy count groups and the next-wave group also use this chunk count, which
         // works only while all of them stay at 6.
-        int numAirEnemyCounts = (NUM_AIR_ENEMY_COUNTS + 2) / 3;
-         for (int chunk = 0; chunk < numAirEnemyCounts; chunk++)
+        int numEnemyCountChunks = (NUM_AIR_ENEMY_COUNTS + 2) / 3;
+         for (int chunk = 0; chunk < numEnemyCountChunks; chunk++)
         {
             texture2DEncoder.OneHotEncodeToTexture(m_Map.AirEnemyCounts.GetValue, texture2D, 3 * chunk);
             bytes.AddRange(texture2D.EncodeToPNG());
         }
-        for (int chunk = 0; chunk < numAirEnemyCounts; chunk++)
+        for (int chunk = 0; chunk < numEnemyCountChunks; chunk++)
         {
             texture2DEncoder.OneHotEncodeToTexture(m_Map.FloorEnemyCounts.GetValue, texture2D, 3 * chunk);
             bytes.AddRange(texture2D.EncodeToPNG());
         }
-        for (int chunk = 0; chunk < numAirEnemyCounts; chunk++)
+        for (int chunk = 0; chunk < numEnemyCountChunks; chunk++)
         {
             texture2DEncoder.OneHotEncodeToTexture(m_Map.RangedEnemyCounts.GetValue, texture2D, 3 * chunk);
             bytes.AddRange(texture2D.EncodeToPNG());
         }
-        for (int chunk = 0; chunk < numAirEnemyCounts; chunk++)
+        for (int chunk = 0; chunk < numEnemyCountChunks; chunk++)
         {
             texture2DEncoder.OneHotEncodeToTexture(m_Map.MeleeEnemyCounts.GetValue, texture2D, 3 * chunk);
             bytes.AddRange(texture2D.EncodeToPNG());
         }
-        for (int chunk = 0; chunk < numAirEnemyCounts; chunk++)
+        for (int chunk = 0; chunk < numEnemyCountChunks; chunk++)
         {
             texture2DEncoder.OneHotEncodeToTexture(m_Map.NoAttackEnemyCounts.GetValue, texture2D, 3 * chunk);
             bytes.AddRange(texture2D.EncodeToPNG());
@@ -457,7 +457,7 @@ public class ArknightSensor : ISensor
             bytes.AddRange(texture2D.EncodeToPNG());
         }
 
-        for (int chunk = 0; chunk < numAirEnemyCounts; chunk++)
+        for (int chunk = 0; chunk < numEnemyCountChunks; chunk++)
         {
             texture2DEncoder.OneHotEncodeToTexture(m_WaveManager.NextWaveEnemyCounts.GetValue, texture2D, 3 * chunk);
             bytes.AddRange(texture2D.EncodeToPNG());

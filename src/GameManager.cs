@@ -231,12 +231,12 @@ public class GameManager : MonoBehaviour
         var enemyInfoLoader = new EnemyInfoLoader();
         var operatorInfoLoader = new OperatorInfoLoader();
         MapManager.Map = mapLoader.Load();
-        var (item1, item2) = waveInfoLoader.Load();
-        WaveManager.setWaveInfoList(item1,item2);
+        var (waveInfoList, numEnemies) = waveInfoLoader.Load();
+        WaveManager.setWaveInfoList(waveInfoList,numEnemies);
         EnemyManager.SetEnemyInfoDict(enemyInfoLoader.Load());
         OperatorManager.SetOperatorInfoDict(operatorInfoLoader.LoadOperatorInfo());
-        var (item1a, item2a) = operatorInfoLoader.LoadOperatorCard();
-        GameUIManager.Init(item1a, item2a);
+        var (operatorCardDict, operatorCardList) = operatorInfoLoader.LoadOperatorCard();
+        GameUIManager.Init(operatorCardDict, operatorCardList);
     }
     #endregion
 

@@ -29,7 +29,7 @@ public class GeneratorSensor : ISensor
 
     public int Write(ObservationWriter writer)
     {
-        int num = 0;
+        int numWritten = 0;
         for (int row = 0; row < ArknightSensor.MAX_MAP_HEIGHT; row++)
         {
             for (int col = 0; col < ArknightSensor.MAX_MAP_WIDTH; col++)
@@ -38,18 +38,18 @@ public class GeneratorSensor : ISensor
                 for (int i = 0; i < NUM_BLOCK_TYPES; i++)
                 {
                     writer[row, col, i] = i == blockType ? 1.0f : 0.0f;
-                    num++;
+                    numWritten++;
                 }
 
                 if (m_HasCursor)
                 {
                     bool isCursor = row == m_GeneratorAgentComponent.CursorRow && col == m_GeneratorAgentComponent.CursorCol;
                     writer[row, col, NUM_BLOCK_TYPES] = isCursor ? 1.0f : 0.0f;
-                    num++;
+                    numWritten++;
                 }
             }
         }
-        return num;
+        return numWritten;
     }
 
     public byte[] GetCompressedObservation()

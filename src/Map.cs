@@ -157,16 +157,16 @@ public class Map
     {
         foreach (Block block in BlockIndexToBlockMap.Values)
         {
-            BlockType stype_ret = block.SetPositionAndIndex(Width, Height);
-            if (stype_ret == BlockType.Invalid)
+            BlockType blockType = block.SetPositionAndIndex(Width, Height);
+            if (blockType == BlockType.Invalid)
             {
                 m_InvalidBlockIndexSet.Add(block.Index);
             }
-            else if (stype_ret == BlockType.Low)
+            else if (blockType == BlockType.Low)
             {
                 Singleton<PlainAgentUtil>.GetInstance().AddLowBlockIndex(block.Index);
             }
-            else if (stype_ret == BlockType.High)
+            else if (blockType == BlockType.High)
             {
                 Singleton<PlainAgentUtil>.GetInstance().AddHighBlockIndex(block.Index);
             }
@@ -178,14 +178,14 @@ public class Map
     /// <summary>
     /// 0 selects the low blocks and 1 the high blocks; any other value colours nothing.
     /// </summary>
-    public void SetBlocksColor(int blockType, Color color, bool availableFlag)
+    public void SetBlocksColor(int operatorType, Color color, bool availableFlag)
     {
         List<string> plainAgentIndexes = new List<string>();
-        if (blockType == 0)
+        if (operatorType == (int)OperatorType.Low)
         {
             plainAgentIndexes = Singleton<PlainAgentUtil>.GetInstance().GetLowBlockIndexList();
         }
-        else if (blockType == 1)
+        else if (operatorType == (int)OperatorType.High)
         {
             plainAgentIndexes = Singleton<PlainAgentUtil>.GetInstance().GetHighBlockIndexList();
         }
@@ -238,8 +238,8 @@ public class Map
         float z = position.z;
         if (Height % 2 == 0)
         {
-            float tempHeight = Mathf.Round(z);
-            z = tempHeight > z ? tempHeight - 0.5f : tempHeight + 0.5f;
+            float roundedZ = Mathf.Round(z);
+            z = roundedZ > z ? roundedZ - 0.5f : roundedZ + 0.5f;
         }
         else
         {
@@ -248,8 +248,8 @@ public class Map
 
         if (Width % 2 == 0)
         {
-            float tempWidth = Mathf.Round(x);
-            x = tempWidth > x ? tempWidth - 0.5f : tempWidth + 0.5f;
+            float roundedX = Mathf.Round(x);
+            x = roundedX > x ? roundedX - 0.5f : roundedX + 0.5f;
         }
         else
         {

@@ -90,11 +90,11 @@ public class MapManager : SerializedMonoBehaviour
     private void instantiateBlock(Block block)
     {
         string prefabName = BlockTypeToPrefabStringMap[block.Type];
-        GameObject obj = Resources.Load("Prefabs/Map/" + prefabName) as GameObject;
-        obj = Instantiate(obj);
-        obj.transform.position = block.Position;
-        obj.transform.parent = MapGameObeject.transform;
-        block.BlockComponent = obj.GetComponent<BlockComponent>();
+        GameObject blockObject = Resources.Load("Prefabs/Map/" + prefabName) as GameObject;
+        blockObject = Instantiate(blockObject);
+        blockObject.transform.position = block.Position;
+        blockObject.transform.parent = MapGameObeject.transform;
+        block.BlockComponent = blockObject.GetComponent<BlockComponent>();
 
         // Types listed in WithoutBlockComponentBlockTypeSet skip Init, but BlockComponent is still
         // assigned from GetComponent, so it may be null for them.
@@ -105,7 +105,7 @@ public class MapManager : SerializedMonoBehaviour
 
         // Add throws on a duplicate index, so an old GameObject must be removed from this map
         // before its block is instantiated again.
-        BlockIndexToBlockGameObjectMap.Add(block.Index, obj);
+        BlockIndexToBlockGameObjectMap.Add(block.Index, blockObject);
     }
 
 	public void InstantiateMap()
@@ -113,7 +113,7 @@ public class MapManager : SerializedMonoBehaviour
         // Counts are rebuilt from scratch for every BlockType from -1 up to Max-1, so later
         // increments and decrements never meet a missing key.
         BlockTypeToCountsMap.Clear();
-        for (int i = -1; i < (int)BlockType.Last; ++i)
+        for (int i = (int)BlockType.Invalid; i < (int)BlockType.Last; ++i)
         {
 			BlockTypeToCountsMap.Add((BlockType)i, 0);
 		}
@@ -259,8 +259,7 @@ public class MapManager : SerializedMonoBehaviour
                     int tmpW = curW + hwDeltaPlus.Item2;
                     // Bounds use the real Map.Height and Map.Width; cells past them were already
                     // marked NO_NEED_PROCESS.
-                    bool tmpValid = (0 <= tmpH && 0 <= tmpW && tmpH < Map.Height && tmpW < Map.Width);
-                    if (tmpValid)
+                    if (0 <= tmpH && 0 <= tmpW && tmpH < Map.Height && tmpW < Map.Width)
                     {
                         queue.Enqueue((tmpH, tmpW));
                     }

@@ -48,13 +48,13 @@ public class OperatorComponent : MonoBehaviour
     }
 
     //治疗
-    public void AddHealerOperator(IHeal operatorComponent)
+    public void AddHealerOperator(IHeal healer)
     {
-        HealerOperatorList.Add(operatorComponent);
+        HealerOperatorList.Add(healer);
     }
-    public void RemoveHealerOperator(IHeal operatorComponent)
+    public void RemoveHealerOperator(IHeal healer)
     {
-        HealerOperatorList.Remove(operatorComponent);
+        HealerOperatorList.Remove(healer);
     }
     public void NeedHealCheck()
     {
@@ -68,12 +68,12 @@ public class OperatorComponent : MonoBehaviour
     }
     public bool Recover(float heal)
     {
-        float healRest = Operator.OnRecover(heal);
+        float hpRatio = Operator.OnRecover(heal);
         // Only a return value of exactly 1 counts as fully healed; then every healer drops this
         // unit and the UI gets the max HP.
-        if (healRest == 1)
+        if (hpRatio == 1)
         {
-            m_OperatorManager.OnRecover(Operator.OperatorInfo.StaticOperatorInfo.OperatorCode, healRest);
+            m_OperatorManager.OnRecover(Operator.OperatorInfo.StaticOperatorInfo.OperatorCode, hpRatio);
             foreach (var healer in HealerOperatorList)
             {
                 healer.RemoveOperatorNeedHeal(this);
@@ -81,7 +81,7 @@ public class OperatorComponent : MonoBehaviour
             m_OperatorManager.UpdateInfoWhenRecover(Operator.Index, heal, true, Operator.GetMaxHp());
             return true;
         }
-        m_OperatorManager.OnRecover(Operator.OperatorInfo.StaticOperatorInfo.OperatorCode, healRest);
+        m_OperatorManager.OnRecover(Operator.OperatorInfo.StaticOperatorInfo.OperatorCode, hpRatio);
         m_OperatorManager.UpdateInfoWhenRecover(Operator.Index, heal, false, 0f);
         return false;
     }
@@ -156,19 +156,19 @@ public class OperatorComponent : MonoBehaviour
     /// <returns>伤害计算,阵亡时返回-1，否则返回实际伤害</returns>
     public float Damage(float enemyATK, bool isMagicAttack)
     {
-        (float realCost, float prevCost) = Operator.OnDamage(enemyATK, isMagicAttack);
+        (float hpRatio, float damageTaken) = Operator.OnDamage(enemyATK, isMagicAttack);
         // A negative result from OnDamage means the unit died; otherwise it gives the HP fraction
         // left and the damage actually taken.
-        if (realCost >= 0)
+        if (hpRatio >= 0)
         {
-            m_OperatorManager.OnDamage(Operator.OperatorInfo.StaticOperatorInfo.OperatorCode, realCost);
+            m_OperatorManager.OnDamage(Operator.OperatorInfo.StaticOperatorInfo.OperatorCode, hpRatio);
             //扣血后加入血检查列表
             foreach (var healer in HealerOperatorList)
             {
                 healer.AddOperatorNeedHeal(this);
             }
-            m_OperatorManager.UpdateInfoWhenDamage(Operator.Index, prevCost, false);
-            return prevCost;
+            m_OperatorManager.UpdateInfoWhenDamage(Operator.Index, damageTaken, false);
+            return damageTaken;
         }
         else
         {
@@ -179,7 +179,7 @@ public class OperatorComponent : MonoBehaviour
                 m_IsDead = true;
                 m_OperatorManager.OperatorOut(this);
                 m_OperatorManager.AddReward(Global.REWARD_OPERATOR_DIE);
-                m_OperatorManager.UpdateInfoWhenDamage(Operator.Index, prevCost, true);
+                m_OperatorManager.UpdateInfoWhenDamage(Operator.Index, damageTaken, true);
             }
             return -1;
         }

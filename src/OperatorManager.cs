@@ -99,29 +99,29 @@ public class OperatorManager : MonoBehaviour
     /// </summary>
     private void updateInfoWhenDrop(string blockIndex, OperatorComponent operatorComponent)
     {
-        (int x,int y) = m_MapManager.Map.GetRowCol(blockIndex);
-        BlockCounts.Increase(x,y, operatorComponent.Operator.OperatorInfo.StaticOperatorInfo.NumCanBlock);
-        OperatorDef.Increase(x,y,operatorComponent.Operator.OperatorInfo.VarOperatorInfo.DEF);
-        OperatorMagicDef.Increase(x,y,operatorComponent.Operator.OperatorInfo.VarOperatorInfo.MagicDEF);
-        OperatorHp.Increase(x,y,operatorComponent.Operator.GetCurrentHp());
+        (int row,int col) = m_MapManager.Map.GetRowCol(blockIndex);
+        BlockCounts.Increase(row,col, operatorComponent.Operator.OperatorInfo.StaticOperatorInfo.NumCanBlock);
+        OperatorDef.Increase(row,col,operatorComponent.Operator.OperatorInfo.VarOperatorInfo.DEF);
+        OperatorMagicDef.Increase(row,col,operatorComponent.Operator.OperatorInfo.VarOperatorInfo.MagicDEF);
+        OperatorHp.Increase(row,col,operatorComponent.Operator.GetCurrentHp());
 		// Only operators that have an IManualActivateSkill component mark the cell as
 		// CoolingDown until the skill is charged; all others leave the skill state untouched.
 		if(operatorComponent.GetComponent<IManualActivateSkill>()!=null)
 		{
-			ManualActivateSkillStates.SetValue(x,y,(int)ManualActivateSkillState.CoolingDown);
+			ManualActivateSkillStates.SetValue(row,col,(int)ManualActivateSkillState.CoolingDown);
 		}
 	}
 
     private void updateInfoWhenOut(string blockIndex, OperatorComponent operatorComponent)
     {
-        (int x,int y) = m_MapManager.Map.GetRowCol(blockIndex);
-        BlockCounts.Decrease(x,y, operatorComponent.Operator.OperatorInfo.StaticOperatorInfo.NumCanBlock);
-        OperatorDef.Decrease(x,y,operatorComponent.Operator.OperatorInfo.VarOperatorInfo.DEF);
-        OperatorMagicDef.Decrease(x,y,operatorComponent.Operator.OperatorInfo.VarOperatorInfo.MagicDEF);
-        OperatorHp.Decrease(x,y,operatorComponent.Operator.GetCurrentHp());
+        (int row,int col) = m_MapManager.Map.GetRowCol(blockIndex);
+        BlockCounts.Decrease(row,col, operatorComponent.Operator.OperatorInfo.StaticOperatorInfo.NumCanBlock);
+        OperatorDef.Decrease(row,col,operatorComponent.Operator.OperatorInfo.VarOperatorInfo.DEF);
+        OperatorMagicDef.Decrease(row,col,operatorComponent.Operator.OperatorInfo.VarOperatorInfo.MagicDEF);
+        OperatorHp.Decrease(row,col,operatorComponent.Operator.GetCurrentHp());
 		// Set to None no matter what the operator had, so every cell an operator leaves reads
 		// as unusable.
-		ManualActivateSkillStates.SetValue(x,y,(int)ManualActivateSkillState.None);
+		ManualActivateSkillStates.SetValue(row,col,(int)ManualActivateSkillState.None);
 	}
 
     /// <summary>
@@ -132,14 +132,14 @@ public class OperatorManager : MonoBehaviour
     /// <param name="isDead">是否死亡</param>
     public void UpdateInfoWhenDamage(string blockIndex, float damage, Boolean isDead)
     {
-        (int x, int y) = m_MapManager.Map.GetRowCol(blockIndex);
+        (int row, int col) = m_MapManager.Map.GetRowCol(blockIndex);
 
         // Death sets the cell to zero rather than subtracting the damage, so overkill damage
         // cannot push the HP observation below zero.
         if (isDead) {
-            OperatorHp.SetZero(x,y);
+            OperatorHp.SetZero(row,col);
         } else {
-            OperatorHp.Decrease(x, y, damage);
+            OperatorHp.Decrease(row, col, damage);
         }
     }
 
@@ -151,21 +151,21 @@ public class OperatorManager : MonoBehaviour
     /// <param name="isFullHp">是否恢复到满血</param>
     /// <param name="fullHp">当前的最大生命值</param>
     public void UpdateInfoWhenRecover(string blockIndex, float heal, Boolean isFullHp, float fullHp = 0) {
-        (int x, int y) = m_MapManager.Map.GetRowCol(blockIndex);
+        (int row, int col) = m_MapManager.Map.GetRowCol(blockIndex);
 
         // At full HP the cell is set to fullHp directly. When isFullHp is false, heal is added, so
         // fullHp only matters when isFullHp is true.
         if (isFullHp) {
-            OperatorHp.SetFullHp(x, y, fullHp);
+            OperatorHp.SetFullHp(row, col, fullHp);
         } else {
-            OperatorHp.Increase(x,y, heal);
+            OperatorHp.Increase(row,col, heal);
         }
     }
 
-    public void UpdateSkillState(string blockIndex, ManualActivateSkillState continuousSkillState)
+    public void UpdateSkillState(string blockIndex, ManualActivateSkillState skillState)
     {
-        (int x,int y) = m_MapManager.Map.GetRowCol(blockIndex);
-        ManualActivateSkillStates.SetValue(x,y, (int)continuousSkillState);
+        (int row,int col) = m_MapManager.Map.GetRowCol(blockIndex);
+        ManualActivateSkillStates.SetValue(row,col, (int)skillState);
     }
     #endregion
 
@@ -279,13 +279,13 @@ public class OperatorManager : MonoBehaviour
         int elite = operatorCard.Elite;
         int level = operatorCard.Level;
         string prefabName = m_OperatorInfoDict[operatorCode].StaticOperatorInfo.PrefabName;
-        GameObject obj = Resources.Load("Prefabs/Operator/" + prefabName) as GameObject;
+        GameObject operatorPrefab = Resources.Load("Prefabs/Operator/" + prefabName) as GameObject;
         Vector3 initPosition = m_MapManager.Map.BlockIndexToBlockMap[blockIndex].Position;
         // Ground-type operators sit at height 0.3 and the others at 0.5. Each is also moved 0.4
         // along z from the block's centre.
         initPosition.y = (OperatorType)operatorCard.OperatorType == OperatorType.Low ? 0.3f : 0.5f;
         initPosition.z += 0.4f;
-        OperatorComponent operatorComponent = Instantiate(obj, initPosition, new Quaternion()).GetComponent<OperatorComponent>();
+        OperatorComponent operatorComponent = Instantiate(operatorPrefab, initPosition, new Quaternion()).GetComponent<OperatorComponent>();
         OperatorInfo operatorInfo = m_OperatorInfoDict[operatorCode];
         // The shared OperatorInfo object from the dictionary gets its VarOperatorInfo replaced by
         // the global variable entry before Init, so every later reader of m_OperatorInfoDict sees
@@ -309,31 +309,31 @@ public class OperatorManager : MonoBehaviour
     /// <param name="operatorComponent">要摆下的干员组件</param>
     public void DropOperator(OperatorComponent operatorComponent)
     {
-        Operator OPERATOR = operatorComponent.Operator;
+        Operator _operator = operatorComponent.Operator;
         // Keyed by block index, so Add throws if a second operator is dropped on the same block
         // before the first has left.
-        m_OperatorComponentDict.Add(OPERATOR.Index, operatorComponent);
+        m_OperatorComponentDict.Add(_operator.Index, operatorComponent);
         DroppedOperatorList.Add(operatorComponent);
         // Stores the operator's list position; OperatorOut moves it down when an earlier operator
         // leaves the list.
         operatorComponent.DroppedOperatorListIndex = DroppedOperatorList.Count - 1;
-        DroppedOperatorCardIndexList.Add(OPERATOR.OperatorCardIndex);
-        if (OPERATOR.OperatorInfo.StaticOperatorInfo.OperatorType == OperatorType.Low)
+        DroppedOperatorCardIndexList.Add(_operator.OperatorCardIndex);
+        if (_operator.OperatorInfo.StaticOperatorInfo.OperatorType == OperatorType.Low)
         {
-            m_LowOperatorBlockIndexSet.Add(OPERATOR.Index);
+            m_LowOperatorBlockIndexSet.Add(_operator.Index);
         }
         else
         {
-            m_HighOperatorBlockIndexSet.Add(OPERATOR.Index);
+            m_HighOperatorBlockIndexSet.Add(_operator.Index);
         }
 
         if (operatorComponent.Operator.OperatorInfo.StaticOperatorInfo.IsHealer)
         {
-            m_AttackManager.AddUnderHeal(OPERATOR.AttackAreaIndexes, operatorComponent.GetComponent<IHeal>());
+            m_AttackManager.AddUnderHeal(_operator.AttackAreaIndexes, operatorComponent.GetComponent<IHeal>());
         }
         else
         {
-            m_AttackManager.AddUnderAttack(OPERATOR.AttackAreaIndexes, operatorComponent.GetComponent<IAttack>(), OPERATOR.OperatorInfo.StaticOperatorInfo.OperatorType);
+            m_AttackManager.AddUnderAttack(_operator.AttackAreaIndexes, operatorComponent.GetComponent<IAttack>(), _operator.OperatorInfo.StaticOperatorInfo.OperatorType);
         }
 
         // The heal checks run after the attack or heal areas are registered, so the new operator's
@@ -343,7 +343,7 @@ public class OperatorManager : MonoBehaviour
         operatorComponent.IsDropped = true;
 
         // Observation updates come last, after the component is marked dropped.
-        updateInfoWhenDrop(OPERATOR.Index, operatorComponent);
+        updateInfoWhenDrop(_operator.Index, operatorComponent);
     }
 
     public void DropOperatorPipeline(int operatorInTeamIndex, string blockIndex, Toward toward)

@@ -328,8 +328,8 @@ public class PlainAgentSensor : ISensor
         {
             // Each image holds three consecutive one-hot values; the last argument is the first
             // value the image covers, so image k covers values 3k..3k+2.
-            int numBlockTypesFlag = (NUM_BLOCK_TYPES+2)/3;
-            for (int textureIndex = 0; textureIndex < numBlockTypesFlag; textureIndex++)
+            int numBlockTypeTextures = (NUM_BLOCK_TYPES+2)/3;
+            for (int textureIndex = 0; textureIndex < numBlockTypeTextures; textureIndex++)
             {
                 textureEncoder.OneHotEncodeToTexture((row, col) => m_Map.BlockTypes.GetValue(row, col), texture, 3 * textureIndex);
                 output.AddRange(texture.EncodeToPNG());
@@ -338,28 +338,28 @@ public class PlainAgentSensor : ISensor
         
         // The same image count is reused for every enemy-count group and for the next-wave counts,
         // so those constants must stay equal to NUM_AIR_ENEMY_COUNTS.
-        int numNumTypesFlag = (NUM_AIR_ENEMY_COUNTS+2)/3;
-        for (int textureIndex = 0; textureIndex < numNumTypesFlag; textureIndex++)
+        int numEnemyCountTextures = (NUM_AIR_ENEMY_COUNTS+2)/3;
+        for (int textureIndex = 0; textureIndex < numEnemyCountTextures; textureIndex++)
         {
             textureEncoder.OneHotEncodeToTexture((row, col) => m_Map.AirEnemyCounts.GetValue(row, col), texture, 3 * textureIndex);
             output.AddRange(texture.EncodeToPNG());
         }
-        for (int textureIndex = 0; textureIndex < numNumTypesFlag; textureIndex++)
+        for (int textureIndex = 0; textureIndex < numEnemyCountTextures; textureIndex++)
         {
             textureEncoder.OneHotEncodeToTexture((row, col) => m_Map.FloorEnemyCounts.GetValue(row, col), texture, 3 * textureIndex);
             output.AddRange(texture.EncodeToPNG());
         }
-        for (int textureIndex = 0; textureIndex < numNumTypesFlag; textureIndex++)
+        for (int textureIndex = 0; textureIndex < numEnemyCountTextures; textureIndex++)
         {
             textureEncoder.OneHotEncodeToTexture((row, col) => m_Map.RangedEnemyCounts.GetValue(row, col), texture, 3 * textureIndex);
             output.AddRange(texture.EncodeToPNG());
         }
-        for (int textureIndex = 0; textureIndex < numNumTypesFlag; textureIndex++)
+        for (int textureIndex = 0; textureIndex < numEnemyCountTextures; textureIndex++)
         {
             textureEncoder.OneHotEncodeToTexture((row, col) => m_Map.MeleeEnemyCounts.GetValue(row, col), texture, 3 * textureIndex);
             output.AddRange(texture.EncodeToPNG());
         }
-        for (int textureIndex = 0; textureIndex < numNumTypesFlag; textureIndex++)
+        for (int textureIndex = 0; textureIndex < numEnemyCountTextures; textureIndex++)
         {
             textureEncoder.OneHotEncodeToTexture((row, col) => m_Map.NoAttackEnemyCounts.GetValue(row, col), texture, 3 * textureIndex);
             output.AddRange(texture.EncodeToPNG());
@@ -402,8 +402,8 @@ public class PlainAgentSensor : ISensor
         output.AddRange(texture.EncodeToPNG());
 
         {
-            int numBlockCountsFlag = (NUM_BLOCK_COUNTS+2)/3;
-            for (int textureIndex = 0; textureIndex < numBlockCountsFlag; textureIndex++)
+            int numBlockCountTextures = (NUM_BLOCK_COUNTS+2)/3;
+            for (int textureIndex = 0; textureIndex < numBlockCountTextures; textureIndex++)
             {
                 textureEncoder.OneHotEncodeToTexture((row, col) => m_OperatorManager.BlockCounts.GetValue(row, col), texture, 3 * textureIndex);
                 output.AddRange(texture.EncodeToPNG());
@@ -416,8 +416,8 @@ public class PlainAgentSensor : ISensor
         output.AddRange(texture.EncodeToPNG());
 
         {
-            int nummAppSkillTypeFlag = (NUM_MANUAL_ACTIVATE_SKILL_STATES+2)/3;
-            for (int textureIndex = 0; textureIndex < nummAppSkillTypeFlag; textureIndex++)
+            int numSkillStateTextures = (NUM_MANUAL_ACTIVATE_SKILL_STATES+2)/3;
+            for (int textureIndex = 0; textureIndex < numSkillStateTextures; textureIndex++)
             {
                 textureEncoder.OneHotEncodeToTexture((row, col) => m_OperatorManager.ManualActivateSkillStates.GetValue(row, col), texture,
                     3 * textureIndex);
@@ -425,7 +425,7 @@ public class PlainAgentSensor : ISensor
             }
         }
 
-        for (int textureIndex = 0; textureIndex < numNumTypesFlag; textureIndex++)
+        for (int textureIndex = 0; textureIndex < numEnemyCountTextures; textureIndex++)
         {
             textureEncoder.OneHotEncodeToTexture((row, col) => m_WaveManager.NextWaveEnemyCounts.GetValue(row, col), texture, 3 * textureIndex);
             output.AddRange(texture.EncodeToPNG());

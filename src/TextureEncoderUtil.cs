@@ -30,11 +30,11 @@ internal class TextureEncoderUtil
         var colorIndex = 0;
         // Rows are walked from the top down, so the last grid row fills the first pixels of the
         // buffer.
-        for (var height = m_Height - 1; height >= 0; --height)
+        for (var row = m_Height - 1; row >= 0; --row)
         {
-            for (var width = 0; width < m_Width; ++width)
+            for (var col = 0; col < m_Width; ++col)
             {
-                var value = gridValueProvider(height, width);
+                var value = gridValueProvider(row, col);
                 if (value < channelOffset || value >= (channelOffset + 3))
                 {
                     m_Colors[colorIndex++] = Color.black;
@@ -59,13 +59,13 @@ internal class TextureEncoderUtil
     public void EncodeToHeatMapTexture(FloatGridValueProvider redValueProvider, FloatGridValueProvider greenValueProvider, FloatGridValueProvider blueValueProvider, Texture2D texture)
     {
         var colorIndex = 0;
-        for (var height = m_Height - 1; height >= 0; --height)
+        for (var row = m_Height - 1; row >= 0; --row)
         {
-            for (var width = 0; width < m_Width; ++width)
+            for (var col = 0; col < m_Width; ++col)
             {
-                var red = redValueProvider(height, width);
-                var green = greenValueProvider(height, width);
-                var blue = blueValueProvider(height, width);
+                var red = redValueProvider(row, col);
+                var green = greenValueProvider(row, col);
+                var blue = blueValueProvider(row, col);
 
                 m_Colors[colorIndex++] = new Color(red, green, blue);
             }

@@ -65,7 +65,7 @@ public class WaveGeneratorAgentComponent : Agent
         // pos3 1                ... WaveStartTime   : 0(-1) or 1~120
         // pos4 NUM_START_BLOCKS ... StartBlock      : one_hot
         // pos5 NUM_END_BLOCKS   ... EndBlock        : one_hot
-        int num_encoded_wave = 0;
+        int numEncodedWaves = 0;
         foreach (WaveInfo waveInfo in WaveManager.WaveInfoList)
         {
             // CSV codes are stored without the "E_" prefix, so it is added back to match the enum
@@ -85,11 +85,11 @@ public class WaveGeneratorAgentComponent : Agent
             // shift as the start block.
             EndBlock endBlock = (EndBlock)(MapManager.Map.EndBlockIndexList.FindIndex(x => x == waveInfo.Route.BlockIndexList[waveInfo.Route.BlockIndexList.Count - 1]) + 1);
             sensor.AddOneHotObservation((int)endBlock, NUM_END_BLOCKS);
-            ++num_encoded_wave;
+            ++numEncodedWaves;
         }
 
         // 存在するWaveの残りは空のWaveの情報を作ってEncode (固定長にマスク)
-        for (; num_encoded_wave < MAX_NUM_WAVES; ++num_encoded_wave)
+        for (; numEncodedWaves < MAX_NUM_WAVES; ++numEncodedWaves)
         {
             sensor.AddOneHotObservation((int)m_EmptyAgentWaveInfo.EnemyCode, NUM_ENEMY_CODES);
             sensor.AddObservation(m_EmptyAgentWaveInfo.EnemyNum);
@@ -127,9 +127,9 @@ public class WaveGeneratorAgentComponent : Agent
         }
 
         // Only enemy codes 0 to 13 stay selectable; 0 is the remove action.
-        foreach (int waveIndex in createList(NUM_ENEMY_CODES, MAX_BRANCH_1_SIZE))
+        foreach (int enemyCodeOption in createList(NUM_ENEMY_CODES, MAX_BRANCH_1_SIZE))
         {
-            actionMask.SetActionEnabled(1, waveIndex, false);
+            actionMask.SetActionEnabled(1, enemyCodeOption, false);
         }
 
         // Option 0 of branch 2 is masked, so every added or edited wave has at least one enemy.
@@ -142,13 +142,13 @@ public class WaveGeneratorAgentComponent : Agent
         int waveIndex = actionBuffers.DiscreteActions[0]; // [0, 25]
         int enemyCode = actionBuffers.DiscreteActions[1]; // (0: WaveInfo.Empty)
         // Branch 2 fills the WaveInfo enemy count; the float below is passed as the interval.
-        int intervalTime = actionBuffers.DiscreteActions[2];
+        int enemyNum = actionBuffers.DiscreteActions[2];
         int startBlock = actionBuffers.DiscreteActions[3];
         int endBlock = actionBuffers.DiscreteActions[4];
 
         // The first continuous action is clamped to [0, 1] and scaled, so 0.5 gives a 60-second
         // start; the second gives the interval the same way.
-        float WaveStartTimeVal = MAX_WAVE_START_TIME * Mathf.Clamp(actionBuffers.ContinuousActions[0], 0, 1);
+        float waveStartTimeVal = MAX_WAVE_START_TIME * Mathf.Clamp(actionBuffers.ContinuousActions[0], 0, 1);
         float intervalTimeVal = MAX_INTERVAL_TIME * Mathf.Clamp(actionBuffers.ContinuousActions[1], 0, 1);
 
         // 空のWaveInfo = ゲーム上のWave要素削除
@@ -160,7 +160,7 @@ public class WaveGeneratorAgentComponent : Agent
 
         // Substring(2, 2) drops the "E_" prefix and assumes a two-character code, as in "E_01"
         // giving "01".
-        string eecode = System.Enum.GetName(typeof(EnemyCode), (EnemyCode)enemyCode).Substring(2, 2);
+        string enemyCodeString = System.Enum.GetName(typeof(EnemyCode), (EnemyCode)enemyCode).Substring(2, 2);
         AStarPathFinderUtil pathFinderUtil = Singleton<AStarPathFinderUtil>.GetInstance();
         // The map is reloaded into the shared pathfinder before each search so the route matches
         // the current map.
@@ -171,13 +171,11 @@ public class WaveGeneratorAgentComponent : Agent
         // flag of 1.
         if (waveIndex == WaveManager.WaveInfoList.Count)
         {
-            var _WaveInfo = new WaveInfo(eecode, intervalTime, intervalTimeVal, WaveStartTimeVal, 1, route);
-            WaveManager.AddWave(_WaveInfo);
+            WaveManager.AddWave(new WaveInfo(enemyCodeString, enemyNum, intervalTimeVal, waveStartTimeVal, 1, route));
         }
         else
         {
-            var _WaveInfo = new WaveInfo(eecode, intervalTime, intervalTimeVal, WaveStartTimeVal, 0, route);
-            WaveManager.ChangeWave(waveIndex, _WaveInfo);
+            WaveManager.ChangeWave(waveIndex, new WaveInfo(enemyCodeString, enemyNum, intervalTimeVal, waveStartTimeVal, 0, route));
         }
     }
 

@@ -51,13 +51,13 @@ public class WaveManager : MonoBehaviour
             // single checkpoint adds no cells.
             for (int j = 0; j < checkPointRoute.Count - 1; j++)
             {
-                var tempResult = getRouteIndexList(checkPointRoute[j], checkPointRoute[j + 1]);
-                List<string> blockIndexList = tempResult.Item2;
+                var segment = getRouteIndexList(checkPointRoute[j], checkPointRoute[j + 1]);
+                List<string> blockIndexList = segment.Item2;
                 int start, end;
                 // The segment's end checkpoint comes first when the segment was traced backwards
                 // and last otherwise. It is dropped except on the final segment, because the next
                 // segment starts with it.
-                if (tempResult.Item1)
+                if (segment.Item1)
                 {
                     start = j == checkPointRoute.Count - 2 ? 0 : 1;
                     end = blockIndexList.Count;
@@ -146,10 +146,10 @@ public class WaveManager : MonoBehaviour
 
         for (int i = 0; i < testList.Count - 1; i++)
         {
-            var tempResult = getRouteIndexList(testList[i], testList[i + 1]);
-            List<string> blockIndexList = tempResult.Item2;
+            var segment = getRouteIndexList(testList[i], testList[i + 1]);
+            List<string> blockIndexList = segment.Item2;
             int start, end;
-            if (tempResult.Item1)
+            if (segment.Item1)
             {
                 start = i == testList.Count - 2 ? 0 : 1;
                 end = blockIndexList.Count;
@@ -244,7 +244,7 @@ public class WaveManager : MonoBehaviour
         {
             // not horizontal or vertical, some one will update 1 time in every mid steps
 
-            float k = (float)dY / (float)dX;
+            float k = (float)dY / dX;
             
             // dY > 0 here, so the sign of k is that of dX and only its magnitude is compared with
             // 1.
@@ -441,8 +441,8 @@ public class WaveManager : MonoBehaviour
             // must be at least four characters long.
             string enemyCode = ((EnemyCode)UnityEngine.Random.Range(Constants.MIN_ENEMY_CODE, Constants.MAX_ENEMY_CODE + 1)).ToString().Substring(2, 2);
             int enemyNum = UnityEngine.Random.Range(Constants.MIN_ENEMY_NUM, Constants.MAX_ENEMY_NUM + 1);
-            float waveStartTime = (float)UnityEngine.Random.Range(Constants.MIN_WAVE_START_TIME, Constants.MAX_WAVE_START_TIME + 1);
-            float intervalTime = (float)UnityEngine.Random.Range(Constants.MIN_INTERVAL_TIME, Constants.MAX_INTERVAL_TIME + 1);
+            float waveStartTime = UnityEngine.Random.Range(Constants.MIN_WAVE_START_TIME, Constants.MAX_WAVE_START_TIME + 1);
+            float intervalTime = UnityEngine.Random.Range(Constants.MIN_INTERVAL_TIME, Constants.MAX_INTERVAL_TIME + 1);
             int startIndex = UnityEngine.Random.Range(0, m_MapManager.Map.StartBlockIndexList.Count);
             int endIndex = UnityEngine.Random.Range(0, m_MapManager.Map.EndBlockIndexList.Count);
             int lastWaveInStage = i == waveNum - 1 ? 1 : 0;

@@ -190,7 +190,7 @@ namespace ObservationInfo
                 {
                     if (i >= mapHeight || j >= mapWidth)
                     {
-                        m_OneHotData[i, j] = 0;
+                        m_OneHotData[i, j] = INVALID_VALUE;
                     }
                     else
                     {

@@ -102,15 +102,15 @@ namespace OperatorComponents
                 m_OperatorManager.UpdateSkillState(Operator.Index, ManualActivateSkillState.CoolingDown);
             }
 
-            float returnVal;
+            float ratio;
             // The slider drains from 1 to 0 while active and fills from 0 to 1, capped, while
             // charging. Example: 10 s into a 25 s duration gives 0.6.
             if (m_IsSkillActivating)
-                returnVal = 1.0f - m_TimeSpend / m_SkillDuration;
+                ratio = 1.0f - m_TimeSpend / m_SkillDuration;
             else
-                returnVal = m_TimeSpend / m_SkillCost > 1.0f ? 1.0f : m_TimeSpend / m_SkillCost;
+                ratio = m_TimeSpend / m_SkillCost > 1.0f ? 1.0f : m_TimeSpend / m_SkillCost;
 
-            m_OperatorManager.SetSkillSliderVal(Operator.OperatorInfo.StaticOperatorInfo.OperatorCode, returnVal);
+            m_OperatorManager.SetSkillSliderVal(Operator.OperatorInfo.StaticOperatorInfo.OperatorCode, ratio);
         }
         public void OnSkillIconClick()
         {

@@ -29,8 +29,8 @@ namespace OperatorComponents
             else
             {
                 // Example: 2 of 4 points shows 0.5 on the slider.
-                float skillFactor = m_CurrentSkillPoint / m_SkillCost;
-                m_OperatorManager.SetSkillSliderVal(Operator.OperatorInfo.StaticOperatorInfo.OperatorCode, skillFactor);
+                float ratio = m_CurrentSkillPoint / m_SkillCost;
+                m_OperatorManager.SetSkillSliderVal(Operator.OperatorInfo.StaticOperatorInfo.OperatorCode, ratio);
                 return false;
             }
         }

@@ -75,14 +75,14 @@ namespace OperatorComponents
                 m_OperatorManager.UpdateSkillState(Operator.Index, ManualActivateSkillState.CoolingDown);
             }
 
-            float returnVal;
+            float ratio;
             if (m_IsSkillActivating)
-                returnVal = 1.0f - m_TimeSpend / m_SkillDuration;
+                ratio = 1.0f - m_TimeSpend / m_SkillDuration;
             else
-                returnVal = m_TimeSpend / m_SkillCost > 1.0f ? 1.0f : m_TimeSpend / m_SkillCost;
+                ratio = m_TimeSpend / m_SkillCost > 1.0f ? 1.0f : m_TimeSpend / m_SkillCost;
 
             // Example: 5 s into charging after a reset shows 5/23 ≈ 0.22.
-            m_OperatorManager.SetSkillSliderVal(Operator.OperatorInfo.StaticOperatorInfo.OperatorCode, returnVal);
+            m_OperatorManager.SetSkillSliderVal(Operator.OperatorInfo.StaticOperatorInfo.OperatorCode, ratio);
         }
         public void OnSkillIconClick()
         {

@@ -27,8 +27,8 @@ namespace Utils
         {
             // Throws FormatException for indexes without a numeric tail, and KeyNotFoundException
             // below if an in-range index is missing from the map.
-            int num = int.Parse(blockIndex.Substring(1, blockIndex.Length - 1));
-            if (blockIndex[0] >= 'A' && blockIndex[0] < 'A' + m_Height && num >= 1 && num <= m_Width)
+            int col = int.Parse(blockIndex.Substring(1, blockIndex.Length - 1));
+            if (blockIndex[0] >= 'A' && blockIndex[0] < 'A' + m_Height && col >= 1 && col <= m_Width)
             {
                 if (m_BlockIndexToBlockMap[blockIndex].Type == BlockType.Invalid)
                 {
@@ -48,14 +48,12 @@ namespace Utils
         /// <returns>block index after movement</returns>
         public string GetBlockIndex(string currentIndex, int hOffset, int vOffset)
         {
-            string numStr = currentIndex.Substring(1, currentIndex.Length - 1);
-            int Num = int.Parse(numStr);
-            Num += hOffset;
+            int col = int.Parse(currentIndex.Substring(1, currentIndex.Length - 1));
+            col += hOffset;
             // Vertical moves shift the row letter, so 'A' plus 1 is 'B'; no range check is made,
             // so results may fall off the grid.
-            string offsetcharStr = ((char)(currentIndex[0] + vOffset)).ToString();
-            string Offsetindex = offsetcharStr + Num;
-            return Offsetindex;
+            string rowLetter = ((char)(currentIndex[0] + vOffset)).ToString();
+            return rowLetter + col;
         }
 
         public string GetBlockIndex(string currentIndex, Toward toward, int offset)
@@ -153,9 +151,9 @@ namespace Utils
             int drow = Mathf.Abs(startRC.row - endRC.row);
             // Octile distance: min(dcol, drow) diagonal steps plus the remaining straight steps;
             // for example, dcol 3 and drow 1 at 10 and 14 gives 14 + 20 = 34.
-            int straightNum = Mathf.Min(dcol, drow);
-            int diagNum = dcol + drow;
-            return diagCost * straightNum + straightCost * (diagNum - 2 * straightNum);
+            int diagSteps = Mathf.Min(dcol, drow);
+            int totalSteps = dcol + drow;
+            return diagCost * diagSteps + straightCost * (totalSteps - 2 * diagSteps);
         }
     }
 }
