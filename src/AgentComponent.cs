@@ -67,16 +67,16 @@ public class AgentComponent : Agent
         sensor.AddObservation(GameUIManager.CostComponent.GetCurrentCost());
         sensor.AddObservation(MapManager.Map.CurrentMapHP);
 
-        int start = 0;
+        int cardIndex = 0;
         foreach (string operatorCode in GameUIManager.OperatorCardCodeList)
         {
             OperatorInfo info = OperatorManager.GetOperatorInfo(operatorCode);
             int cost = info.StaticOperatorInfo.Cost;
             int operatorType = (int)info.StaticOperatorInfo.OperatorType;
             int healer = info.StaticOperatorInfo.IsHealer ? 0 : 1;
-            // start counts card positions in list order, so it has to stay in step with the
+            // cardIndex counts card positions in list order, so it has to stay in step with the
             // indices held in AvailableOperatorCardIndexSet.
-            int available = GameUIManager.AvailableOperatorCardIndexSet.Contains(start++) ? 0 : 1;
+            int available = GameUIManager.AvailableOperatorCardIndexSet.Contains(cardIndex++) ? 0 : 1;
             sensor.AddObservation(cost);
             // Each one-hot has size 2, so operatorType must be 0 or 1.
             sensor.AddOneHotObservation(operatorType, 2);
@@ -265,7 +265,7 @@ public class AgentComponent : Agent
                 string blockIndex = MapManager.Map.GetBlockIndex(row, col);
                 // Direction is taken from the same offset modulo 4, plus 1, so it falls in 1..4
                 // and never takes the Toward value 0.
-                Toward toward = (Toward) ((action - 1 - RETREAT_ACTION - ACTIVATE_SKILL_ACTION) % 4 + 1);
+                Toward toward = (Toward) ((action - 1 - RETREAT_ACTION - ACTIVATE_SKILL_ACTION) % MAX_TOWARD + 1);
                 Debug.LogFormat("MyLog-Episode-{0}-{1}", GameManager.EpisodeCount, Global.LOG_DROP_OPERATOR);
                 if (ExtraLog)
                 {

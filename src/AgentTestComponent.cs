@@ -32,12 +32,12 @@ public class AgentTestComponent : MonoBehaviour
         (int row, int col) = MapManager.Map.GetRowCol(BlockIndex);
         // Applies the layout used by the mask: card i owns actions 2 + 4 * i through 2 + 4 * i +
         // 3. All four are checked and logged before the drop is attempted.
-        int TEST_ACTION = 2 + OperatorInTeamIndex * 4;
+        int firstAction = 2 + OperatorInTeamIndex * 4;
         List<int> actions = new List<int>();
-        actions.Add(TEST_ACTION);
-        actions.Add(TEST_ACTION + 1);
-        actions.Add(TEST_ACTION + 2);
-        actions.Add(TEST_ACTION + 3);
+        actions.Add(firstAction);
+        actions.Add(firstAction + 1);
+        actions.Add(firstAction + 2);
+        actions.Add(firstAction + 3);
         foreach (int action in actions)
         {
             if (m_AgentComponent.IsInvalidAction(row, col, action))
@@ -52,7 +52,7 @@ public class AgentTestComponent : MonoBehaviour
 
         // The drop is tried only if the first direction of the card is valid. The Toward field,
         // not the action, sets the direction actually used.
-        if (m_AgentComponent.IsInvalidAction(row, col, TEST_ACTION))
+        if (m_AgentComponent.IsInvalidAction(row, col, firstAction))
         {
             Debug.Log("TEST: INVALID DROP");
             return;

@@ -156,9 +156,8 @@ public class AttackManager : MonoBehaviour
 
     public void Init(Map map)
     {
-        var blockIndexToBlockMap = map.BlockIndexToBlockMap;
         m_Map = map;
-        foreach (var blockIndex in blockIndexToBlockMap.Keys)
+        foreach (var blockIndex in map.BlockIndexToBlockMap.Keys)
         {
             // Every map tile gets empty lists up front, so later lookups by tile index don't need
             // a missing-key check.

@@ -34,11 +34,10 @@ public class ChartManager : SerializedMonoBehaviour
         {
             // Adding 64 maps 1..26 onto the ASCII capitals, so 1 gives "A"; other numbers get a
             // fixed message instead of a letter.
-            int incidence = number + 64;
+            int asciiCode = number + 64;
             System.Text.ASCIIEncoding asciiEncoding = new System.Text.ASCIIEncoding();
-            byte[] byteArray = new byte[] { (byte)incidence };
-            string strCharacter = asciiEncoding.GetString(byteArray);
-            return strCharacter;
+            byte[] byteArray = new byte[] { (byte)asciiCode };
+            return asciiEncoding.GetString(byteArray);
         }
         else
         {
@@ -46,7 +45,7 @@ public class ChartManager : SerializedMonoBehaviour
         }
     }
     Dictionary<ChartName, ObservationInfo.OneHotObservationInfo> m_ChartNameToOneHotObsInfoMap = new Dictionary<ChartName, ObservationInfo.OneHotObservationInfo>();
-    Dictionary<ChartName, List<string>> m_OneHotChartNameToDataNums = new Dictionary<ChartName, List<string>>();
+    Dictionary<ChartName, List<string>> m_OneHotChartNameToDataNames = new Dictionary<ChartName, List<string>>();
     HashSet<ChartName> m_OneHotChart = new HashSet<ChartName>()
     {
         ChartName.ManualActivateSkillStates,ChartName.BlockType
@@ -95,7 +94,7 @@ public class ChartManager : SerializedMonoBehaviour
                         var dataNameInt = m_ChartNameToOneHotObsInfoMap[chartName].GetValue(heatmapChartY, i);
                         // The chart's y runs bottom-up while map rows run top-down, so row r is
                         // plotted at y = height-1-r; with height 15, row 0 lands at y 14.
-                        heatmapChart.AddData(0,new List<float>() { i, j, dataNameInt }, m_OneHotChartNameToDataNums[chartName][dataNameInt]);
+                        heatmapChart.AddData(0,new List<float>() { i, j, dataNameInt }, m_OneHotChartNameToDataNames[chartName][dataNameInt]);
                     }
 
                     else if (m_FloatChart.Contains(chartName))
@@ -125,16 +124,16 @@ public class ChartManager : SerializedMonoBehaviour
         {
             // The value doubles as the label index, so it must be below the state's name count: 5
             // for skill states, 9 for block types.
-            heatmapChart.series.UpdateDataName(0, index, m_OneHotChartNameToDataNums[chartName][(int)value]);
+            heatmapChart.series.UpdateDataName(0, index, m_OneHotChartNameToDataNames[chartName][(int)value]);
         }
     }
 
     void Start()
     {
-        m_OneHotChartNameToDataNums.Add(ChartName.ManualActivateSkillStates, m_ManualActivateSkillStateDataNames);
+        m_OneHotChartNameToDataNames.Add(ChartName.ManualActivateSkillStates, m_ManualActivateSkillStateDataNames);
         m_ChartNameToOneHotObsInfoMap.Add(ChartName.ManualActivateSkillStates, OperatorManager.ManualActivateSkillStates);
 
-        m_OneHotChartNameToDataNums.Add(ChartName.BlockType, m_BlockTypeDataNames);
+        m_OneHotChartNameToDataNames.Add(ChartName.BlockType, m_BlockTypeDataNames);
         m_ChartNameToOneHotObsInfoMap.Add(ChartName.BlockType, MapManager.Map.BlockTypes);
 
         // Runs after the one-hot maps are filled, since initCharts reads both dictionaries for

@@ -53,9 +53,9 @@ public class CostComponent : MonoBehaviour
         Invoke(nameof(IncreaseCost), 1);
     }
 
-    public void DropOperator(int costInt)
+    public void DropOperator(int cost)
     {
-        m_currentCost -= costInt;
+        m_currentCost -= cost;
         CostText.text = "COST:" + m_currentCost;
         gameUIManager.TurnDroppedOperatorUiOff(mustOff: false);
     }

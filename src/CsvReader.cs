@@ -12,16 +12,16 @@ public class CsvReader
     /// Shared single reader; every loader reuses its buffer, so the data is valid only until the
     /// next LoadFile.
     /// </summary>
-    static CsvReader csv;
+    static CsvReader instance;
     public List<string[]> m_ArrayData;
 
     public static CsvReader GetInstance()
     {
-        if (csv == null)
+        if (instance == null)
         {
-            csv = new CsvReader();
+            instance = new CsvReader();
         }
-        return csv;
+        return instance;
     }
     private CsvReader()
     {
@@ -72,11 +72,11 @@ public class CsvReader
         // rather than stale.
         m_ArrayData.Clear();
 
-        StreamReader mReader = null;
+        StreamReader reader = null;
 
         try
         {
-            mReader = File.OpenText(path + "//" + fileName);
+            reader = File.OpenText(path + "//" + fileName);
         }
         catch
         {
@@ -85,14 +85,14 @@ public class CsvReader
         }
 
         string lineString;
-        while ((lineString = mReader.ReadLine()) != null)
+        while ((lineString = reader.ReadLine()) != null)
         {
             // A plain comma split with no quote handling, so quoted fields with commas split
             // wrongly.
             m_ArrayData.Add(lineString.Split(',')); // "," で区切る
         }
         // 閉じる
-        mReader.Close();
-        mReader.Dispose();
+        reader.Close();
+        reader.Dispose();
     }
 }

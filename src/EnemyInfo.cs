@@ -19,10 +19,10 @@ public struct EnemyInfo
     public float DPS;
     //근거리 원거리 특수
 
-    public EnemyInfo(string enemyCode, string prefabname, int hp, int recovery, int atk, float atkTime, int def, int magDef, float speed, float y, int attackType, bool isMagicAttack)
+    public EnemyInfo(string enemyCode, string prefabName, int hp, int recovery, int atk, float atkTime, int def, int magDef, float speed, float y, int attackType, bool isMagicAttack)
     {
         m_EnemyCode = enemyCode;
-        PrefabName = prefabname;
+        PrefabName = prefabName;
         HP = hp;
         m_Recovery = recovery;
         ATK = atk;

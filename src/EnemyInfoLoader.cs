@@ -46,10 +46,10 @@ public class EnemyInfoLoader : DataLoader
             int attackType = m_CsvReader.GetInt(currentRow, COL_ATTACK_TYPE);
             bool isMagicAttack = m_CsvReader.GetBool(currentRow, COL_IS_MAGIC_ATTACK);
             // The prefab name is derived from the code, so prefabs must be named Enemy_{code}.
-            string enemyPrefabsName = string.Format("Enemy_{0}", enemyCode);
+            string enemyPrefabName = string.Format("Enemy_{0}", enemyCode);
 
             // Add throws if an enemy code appears twice.
-            enemiesInfo.Add(enemyCode, new EnemyInfo(enemyCode, enemyPrefabsName, hp, recovery, attack, attackInterval, def, magicDef, speed, y, attackType, isMagicAttack));
+            enemiesInfo.Add(enemyCode, new EnemyInfo(enemyCode, enemyPrefabName, hp, recovery, attack, attackInterval, def, magicDef, speed, y, attackType, isMagicAttack));
             currentRow++;
         }
         return enemiesInfo;

@@ -23,8 +23,8 @@ public class EnemyManager : MonoBehaviour
 
     public void InstantiateEnemy(string enemyCode, Route route, int lastOne)
     {
-        var prefabPath = m_EnemyCodeToEnemyInfoMap[enemyCode].PrefabName;
-        var go = Instantiate(Resources.Load<GameObject>($"Prefabs/Enemy/{prefabPath}"));
+        var prefabName = m_EnemyCodeToEnemyInfoMap[enemyCode].PrefabName;
+        var go = Instantiate(Resources.Load<GameObject>($"Prefabs/Enemy/{prefabName}"));
         go.transform.position = GameManager.MapManager.Map.BlockIndexToBlockMap[route.BlockIndexList[0]].Position;
         var enemyComponent = go.GetComponent<EnemyComponent>();
         // Spawns on the route's first tile, so every route must hold at least one tile index.
@@ -91,7 +91,7 @@ public class EnemyManager : MonoBehaviour
     {
         foreach(var rangedEnemy in RangedEnemyInGameList)
         {
-            rangedEnemy.OperatorDistanceList.Remove(operatorComponent);
+            rangedEnemy.OperatorDistanceDict.Remove(operatorComponent);
         }
     }
 

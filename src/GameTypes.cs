@@ -144,7 +144,7 @@ public enum Representation
 #endregion
 
 /// <summary>
-/// Presumably the per-point lists are parallel, one entry for each route point.
+/// The per-point lists are parallel, one entry for each route point.
 /// </summary>
 [Serializable]
 public struct Route

@@ -63,7 +63,7 @@ public class GameUIManager : MonoBehaviour
     private Vector2 m_EnemyHPBarOffset = new Vector2(0,-0.05f*Screen.height);
     private Vector2 m_OperatorHPBarOffset = new Vector2(0,-0.08f*Screen.height);
     private Vector2 m_OperatorSkillBarOffset = new Vector2(0,-0.09f*Screen.height);
-    private Vector3 m_BloodLocalScale = new Vector3(0.2f,0.5f,1);
+    private Vector3 m_BarLocalScale = new Vector3(0.2f,0.5f,1);
 
     public List<int> Test;
     public bool IsDraggingOperator { get; set; }
@@ -150,9 +150,9 @@ public class GameUIManager : MonoBehaviour
     /// </summary>
     public void OnResetGame(bool isGenerateLevel)
     {
-        foreach (var o in OperatorCardComponentList)
+        foreach (var card in OperatorCardComponentList)
         {
-            o.onResetGame();
+            card.onResetGame();
         }
 
         CostComponent.OnResetGame(m_MapManager.Map.StartCost,m_MapManager.Map.MaxCost, isGenerateLevel);
@@ -184,24 +184,24 @@ public class GameUIManager : MonoBehaviour
         var maxDef = -1;
         var maxMDef = -1;
         
-        foreach (var o in m_OperatorInTeamDict.Values)
+        foreach (var operatorCard in m_OperatorInTeamDict.Values)
         {
-            var prefab = Resources.Load("Prefabs/UI/" + o.OperatorCode + "_StandBy");
+            var prefab = Resources.Load("Prefabs/UI/" + operatorCard.OperatorCode + "_StandBy");
             var go = Instantiate(prefab, Canvas.transform) as GameObject;
             go.transform.localPosition = origin + new Vector3(index * 66.66f,0,0);
             var operatorCardComponent = go.GetComponent<OperatorCardComponent>();
-            operatorCardComponent.init(this,m_MapManager, Canvas, o);
+            operatorCardComponent.init(this,m_MapManager, Canvas, operatorCard);
             operatorCardComponent.OperatorInTeamIndex = index;
 
             // attr for foe
-            var varOperatorInfo = m_OperatorManager.AttCal.getAttributes(o.OperatorCode, o.Elite, o.Level);
-            m_OperatorManager.VarOperatorInfoDict.Add(o.OperatorCode, varOperatorInfo);
+            var varOperatorInfo = m_OperatorManager.AttCal.getAttributes(operatorCard.OperatorCode, operatorCard.Elite, operatorCard.Level);
+            m_OperatorManager.VarOperatorInfoDict.Add(operatorCard.OperatorCode, varOperatorInfo);
             maxDef = maxDef > varOperatorInfo.DEF ? maxDef : varOperatorInfo.DEF;
             maxMDef = maxMDef > varOperatorInfo.MagicDEF ? maxMDef : varOperatorInfo.MagicDEF;
             maxHp = maxHp > varOperatorInfo.HP ? maxHp : varOperatorInfo.HP;
 
             // for plain decoder
-            var operatorInfo = m_OperatorManager.GetOperatorInfo(o.OperatorCode);
+            var operatorInfo = m_OperatorManager.GetOperatorInfo(operatorCard.OperatorCode);
             var isHealer = operatorInfo.StaticOperatorInfo.IsHealer;
             var isMagic = operatorInfo.StaticOperatorInfo.IsMagicAttack;
             var type = operatorInfo.StaticOperatorInfo.OperatorType;
@@ -328,8 +328,8 @@ public class GameUIManager : MonoBehaviour
         var sliderSkill = goSkill.GetComponent<Slider>();
         var hpRectTransform = goHp.GetComponent<RectTransform>();
         var skillRectTransform = goSkill.GetComponent<RectTransform>();
-        hpRectTransform.localScale = m_BloodLocalScale;
-        skillRectTransform.localScale = m_BloodLocalScale;
+        hpRectTransform.localScale = m_BarLocalScale;
+        skillRectTransform.localScale = m_BarLocalScale;
         hpRectTransform.gameObject.SetActive(true);
         skillRectTransform.gameObject.SetActive(true);
         
@@ -366,7 +366,7 @@ public class GameUIManager : MonoBehaviour
         var slider = hpbar.GetComponent<Slider>();
         var rectTransform = hpbar.GetComponent<RectTransform>();
         
-        rectTransform.localScale = m_BloodLocalScale;
+        rectTransform.localScale = m_BarLocalScale;
         rectTransform.gameObject.SetActive(true);
         
         m_EnemyHpBarDict.Add(enemyObjID,new UiBar(hpbar,slider,rectTransform));
@@ -446,17 +446,17 @@ public class GameUIManager : MonoBehaviour
     public void TurnDroppedOperatorUiOff(bool mustOff)
     {
         var currentCost = CostComponent.GetCurrentCost();
-        foreach (var o in OperatorCardComponentList)
+        foreach (var card in OperatorCardComponentList)
         {
             if (mustOff)
             {
-                o.turnOff();
-                var index = o.OperatorInTeamIndex;
+                card.turnOff();
+                var index = card.OperatorInTeamIndex;
                 if (AvailableOperatorCardIndexSet.Contains(index)) AvailableOperatorCardIndexSet.Remove(index);
             }
-            else if (o.turnOffCheck(currentCost))
+            else if (card.turnOffCheck(currentCost))
             {
-                var index = o.OperatorInTeamIndex;
+                var index = card.OperatorInTeamIndex;
                 if (AvailableOperatorCardIndexSet.Contains(index)) AvailableOperatorCardIndexSet.Remove(index);
             }
             
@@ -473,11 +473,11 @@ public class GameUIManager : MonoBehaviour
             && m_MapManager.Map.MaxOperators > m_OperatorManager.DroppedOperatorList.Count)
         {
             var currentCost = CostComponent.GetCurrentCost();
-            foreach (var o in OperatorCardComponentList)
+            foreach (var card in OperatorCardComponentList)
             {
-                if (o.turnOnCheck(currentCost))
+                if (card.turnOnCheck(currentCost))
                 {
-                    var index = o.OperatorInTeamIndex;
+                    var index = card.OperatorInTeamIndex;
                     if (!AvailableOperatorCardIndexSet.Contains(index))
                         AvailableOperatorCardIndexSet.Add(index);
                 }

@@ -39,8 +39,8 @@ public class Healer : OperatorComponent, IHeal
             {
                 m_OperatorNeedHealList.Add(operatorComponent);
             }
-            var temp = FindOperator();
-            if (temp != null && !temp.Equals(m_TargetOperator))
+            var target = FindOperator();
+            if (target != null && !target.Equals(m_TargetOperator))
             {
                 m_TargetOperator = FindOperator();
                 StartHealOperator();

@@ -94,7 +94,7 @@ public interface IOneShotSkill
 }
 public interface IRangedEnemy
 {
-    Dictionary<OperatorComponent, float> OperatorDistanceList { get; set; }
+    Dictionary<OperatorComponent, float> OperatorDistanceDict { get; set; }
     float MinOperatorDistance { get; set; }
     bool IsAttacking { get; set; }
     OperatorComponent MinDistanceOperatorComponent { get; set; }

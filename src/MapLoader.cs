@@ -71,7 +71,7 @@ public class MapLoader : DataLoader
 
         Dictionary<(int row, int col), string> mapPositionToIndexDict = new Dictionary<(int row, int col), string>();
         Dictionary<string, (int row, int col)> mapIndexToPositionDict = new Dictionary<string, (int row, int col)>();
-        Dictionary<string, List<EnemyComponent>> enemiesInfoDict = new Dictionary<string, List<EnemyComponent>>();
+        Dictionary<string, List<EnemyComponent>> blockIndexToEnemyComponentListMap = new Dictionary<string, List<EnemyComponent>>();
         List<string> startBlockIndexList = new List<string>();
         List<string> endBlockIndexList = new List<string>();
         int blockRow = 0;
@@ -88,7 +88,7 @@ public class MapLoader : DataLoader
                 blockTypeArray[blockRow, blockCol] = (int)blockType;
                 mapPositionToIndexDict.Add((blockRow, blockCol), blockIndex);
                 mapIndexToPositionDict.Add(blockIndex, (blockRow, blockCol));
-                enemiesInfoDict.Add(blockIndex, new List<EnemyComponent>());
+                blockIndexToEnemyComponentListMap.Add(blockIndex, new List<EnemyComponent>());
                 if (blockType == BlockType.End)
                 {
                     endBlockIndexList.Add(blockIndex);
@@ -101,6 +101,6 @@ public class MapLoader : DataLoader
             }
             blockRow++;
         }
-        return new Map(mapHeight, mapWidth, blocksDict, blockTypeArray, mapPositionToIndexDict, mapIndexToPositionDict, enemiesInfoDict, startBlockIndexList, endBlockIndexList, maxOperators, mapHp, initialCost, maxCost, costRecoveryTime, m_ChartManager);
+        return new Map(mapHeight, mapWidth, blocksDict, blockTypeArray, mapPositionToIndexDict, mapIndexToPositionDict, blockIndexToEnemyComponentListMap, startBlockIndexList, endBlockIndexList, maxOperators, mapHp, initialCost, maxCost, costRecoveryTime, m_ChartManager);
     }
 }

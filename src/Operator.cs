@@ -38,9 +38,9 @@ public class Operator
         OperatorCardIndex = operatorCardIndex;
     }
 
-    public void InitByGameUIManager(OperatorCardComponent operatorInTeamComponent, HashSet<string> attackAreaIndexes)
+    public void InitByGameUIManager(OperatorCardComponent operatorCardComponent, HashSet<string> attackAreaIndexes)
     {
-        OperatorCardComponent = operatorInTeamComponent;
+        OperatorCardComponent = operatorCardComponent;
         AttackAreaIndexes = attackAreaIndexes;
     }
 

@@ -58,8 +58,8 @@ public class OperatorHpHeatmapComponent : MonoBehaviour
     {
         // Flips the map row, since chart y counts up from the bottom: with height 5, row 0 becomes
         // y 4.
-        int rowF = Height - (row + 1);
-        m_Chart.series.UpdateData(0, col * Height + rowF, new List<float> { col, rowF, value });
+        int heatmapChartY = Height - (row + 1);
+        m_Chart.series.UpdateData(0, col * Height + heatmapChartY, new List<float> { col, heatmapChartY, value });
     }
 
     // Start is called before the first frame update

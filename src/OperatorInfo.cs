@@ -5,10 +5,10 @@ public struct OperatorInfo
 {
     public StaticOperatorInfo StaticOperatorInfo;
     public VarOperatorInfo VarOperatorInfo;
-    public OperatorInfo(StaticOperatorInfo soi, VarOperatorInfo voi)
+    public OperatorInfo(StaticOperatorInfo staticOperatorInfo, VarOperatorInfo varOperatorInfo)
     {
-        this.StaticOperatorInfo = soi;
-        this.VarOperatorInfo = voi;
+        this.StaticOperatorInfo = staticOperatorInfo;
+        this.VarOperatorInfo = varOperatorInfo;
     }
 }
 
@@ -29,7 +29,7 @@ public struct StaticOperatorInfo
     public bool IsMagicAttack; //是否为魔法攻击
     public AttributesInfo AttributesInfo;
     public List<AttackAreaInfo> AttackAreaInfoList;  //攻击范围list
-    public StaticOperatorInfo(string operatorCode, string prefabName, OperatorRank rank, float intervalAtk, int cost, int redeployTime, int block, AttributesInfo attributesInfo, List<AttackAreaInfo> atkAreaList, int operatorType, bool isHealer, bool isMagicAttack)
+    public StaticOperatorInfo(string operatorCode, string prefabName, OperatorRank rank, float intervalAtk, int cost, int redeployTime, int numCanBlock, AttributesInfo attributesInfo, List<AttackAreaInfo> atkAreaList, int operatorType, bool isHealer, bool isMagicAttack)
     {
         OperatorCode = operatorCode;
         PrefabName = prefabName;
@@ -37,7 +37,7 @@ public struct StaticOperatorInfo
         AttackInterval = intervalAtk;
         Cost = cost;
         RedeployTime = redeployTime;
-        NumCanBlock = block;
+        NumCanBlock = numCanBlock;
         AttributesInfo = attributesInfo;
         AttackAreaInfoList = atkAreaList;
         OperatorType = (OperatorType)operatorType;

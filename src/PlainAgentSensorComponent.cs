@@ -84,8 +84,6 @@ public class PlainAgentSensorComponent : SensorComponent
             isFirstTimeCreate = false;
         }
         
-        var sensor = new PlainAgentSensor(this.GameManager,this.ObservationType, m_NumChannelList, this.SensorName);
-
-        return new ISensor[] {sensor};
+        return new ISensor[] {new PlainAgentSensor(this.GameManager,this.ObservationType, m_NumChannelList, this.SensorName)};
     }
 }

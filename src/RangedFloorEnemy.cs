@@ -23,7 +23,7 @@ public class RangedFloorEnemy : EnemyComponent, IBlockableEnemy, IRangedEnemy
     public List<float> Test;
     public bool IsBlocked { get { return m_IsBlocked; } set { m_IsBlocked = value; } }
     public OperatorComponent BlockingOperator { get { return m_BlockingOperator; } set { m_BlockingOperator = value; } }
-    public Dictionary<OperatorComponent, float> OperatorDistanceList { get { return m_OperatorDistanceDict; } set { m_OperatorDistanceDict = value; } }
+    public Dictionary<OperatorComponent, float> OperatorDistanceDict { get { return m_OperatorDistanceDict; } set { m_OperatorDistanceDict = value; } }
     public float MinOperatorDistance { get { return m_MinOperatorDistance; } set { m_MinOperatorDistance = value; } }
     public OperatorComponent MinDistanceOperatorComponent { get { return m_MinDistanceOperatorComponent; } set { m_MinDistanceOperatorComponent = value; } }
     public OperatorComponent TargetOperatorComponent { get { return m_TargetOperatorComponent; } set { m_TargetOperatorComponent = value; } }
@@ -95,11 +95,11 @@ public class RangedFloorEnemy : EnemyComponent, IBlockableEnemy, IRangedEnemy
     void findTarget()
     {
         m_MinOperatorDistance = float.PositiveInfinity;
-        foreach (OperatorComponent key in m_OperatorDistanceDict.Keys){
-            if (m_OperatorDistanceDict[key] < m_MinOperatorDistance)
+        foreach (OperatorComponent operatorComponent in m_OperatorDistanceDict.Keys){
+            if (m_OperatorDistanceDict[operatorComponent] < m_MinOperatorDistance)
             {
-                m_MinOperatorDistance = m_OperatorDistanceDict[key];
-                m_MinDistanceOperatorComponent = key;
+                m_MinOperatorDistance = m_OperatorDistanceDict[operatorComponent];
+                m_MinDistanceOperatorComponent = operatorComponent;
             }
         }
 

@@ -202,27 +202,27 @@ namespace Utils
             openList.Add(startNode);
             while(openList.Count > 0)
             {
-                var min = getMinNode(openList);
-                openList.Remove(min);
-                closeList.Add(min);
-                var surNodes = getSurroundNodes(min, isDrone);
-                nodeFilter(surNodes, closeList);
-                foreach (AStarNode node in surNodes)
+                var minNode = getMinNode(openList);
+                openList.Remove(minNode);
+                closeList.Add(minNode);
+                var surroundNodes = getSurroundNodes(minNode, isDrone);
+                nodeFilter(surroundNodes, closeList);
+                foreach (AStarNode node in surroundNodes)
                 {
                     if (openList.Contains(node))
                     {
-                        int g = getG(node, min);
+                        int g = getG(node, minNode);
                         if (g < node.G)
                         {
-                            node.Parent = min;
-                            node.ParentDirection = m_BlockUtil.GetDirection(node.BlockIndex, min.BlockIndex);
+                            node.Parent = minNode;
+                            node.ParentDirection = m_BlockUtil.GetDirection(node.BlockIndex, minNode.BlockIndex);
                             node.G = g;
                         }
                     }
                     else
                     {
-                        node.Parent = min;
-                        node.ParentDirection = m_BlockUtil.GetDirection(node.BlockIndex, min.BlockIndex);
+                        node.Parent = minNode;
+                        node.ParentDirection = m_BlockUtil.GetDirection(node.BlockIndex, minNode.BlockIndex);
                         node.G = getG(node, node.Parent);
                         node.H = getH(node, endNode);
                         openList.Add(node);
